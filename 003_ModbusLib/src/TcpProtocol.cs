@@ -1,0 +1,99 @@
+using System;
+using System.Text;
+using System.Diagnostics;
+
+namespace ModbusLib
+{  
+    /// <summary>
+    /// Modbus TCP replies for function 0x03 and 0x04, keyed on the 7-byte MBAP header plus the PDU.
+    /// </summary>
+    class TcpProtocol : modbus
+    {
+        public byte[] GetReceive(byte[] request, byte[] data)
+        {
+            byte[] rec = null;
+            try
+            {
+                // 12 bytes is the smallest read request: 7 header bytes, function, start address
+                // and count.
+                if (request.Length >= 12)
+                {
+                    byte[] Staddr = new byte[2] { request[9], request[8] };
+                    int saddr = BitConverter.ToInt16(Staddr, 0);
+                    byte[] stNum = new byte[2] { request[11], request[10] };
+                    int sNum = BitConverter.ToInt16(stNum, 0);
+                    switch (request[7])
+                    {
+                        case 0x03:
+                        case 0x04:
+                            // Here data may be 1 to 250 bytes, unlike the RTU check.
+                            if (data.Length >0 && data.Length <= 250)
+                            {
+                                if (saddr > data.Length || (saddr + sNum) * 2 > data.Length)
+                                {
+                                    Error(request[0], request[1], 0x02, ref rec);
+                                    break;
+                                }
+                                else
+                                {
+                                    // Reply copies the transaction, protocol and unit bytes from
+                                    // the request, then byte count and data; no CRC on TCP.
+                                    rec = new byte[sNum * 2 + 9];
+                                    for (int i = 0; i < 8; i++)
+                                    {
+                                        rec[i] = request[i];
+                                    }
+                                    // Length field counts unit id, function and byte count plus
+                                    // data: 2 registers give 7.
+                                    short datalong = (short)(sNum * 2 + 3);
+                                    byte[] bytelong = BitConverter.GetBytes(datalong);
+                                    Array.Reverse(bytelong);
+                                    rec[4] = bytelong[0];
+                                    rec[5] = bytelong[1];
+                                    rec[8] = (byte)(sNum * 2);
+                                    Buffer.BlockCopy(data, (saddr)*2, rec, 9, sNum * 2);
+                                }
+                            }
+                            else
+                            {
+                                Error(request[0], request[1], 0X03, ref rec);
+                                break;
+                            }                            
+                            break;
+                        default:
+                            Error(request[0], request[1], 0x01, ref rec);                            
+                            break;
+                    }
+                    
+                }
+                else
+                    return null;
+
+                return rec;
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine(ex);
+                return rec;
+            }
+        }
+        //special code retuen
+        private void Error(byte add, byte req, byte err, ref byte[] errbyte)
+        {
+            try
+            {
+                // The TCP exception reply stays 5 bytes with the request's first two bytes, not an
+                // MBAP header.
+                errbyte = new byte[5];
+                errbyte[0] = add;
+                errbyte[1] = (byte)(req + 0x80);
+                errbyte[2] = Convert.ToByte(err);
+     
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine(ex);
+            }
+        }
+    }
+}

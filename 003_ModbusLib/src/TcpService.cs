@@ -1,0 +1,153 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Diagnostics;
+using System.Linq;
+
+namespace ModbusLib
+{
+    /// <summary>
+    /// Listener that starts a push thread for each client.
+    /// </summary>
+    public class TcpService
+    {
+        private TcpListener server = null;
+        public bool isrun { get; private set; }
+        private string serverIP { get; set; }
+        private int serverport { get; set; }
+        public void tcpStart(string addr, int intport)
+        {
+            try
+            {
+                serverIP = addr;
+                serverport = intport;
+                open(addr, intport);
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine(ex);
+                // When the given address fails, the first IPv4 address of this host is tried on
+                // the same port.
+                serverIP = Dns.GetHostEntry(Dns.GetHostName()).AddressList.FirstOrDefault(a => a.AddressFamily.ToString().Equals("InterNetwork")).ToString();
+                open(serverIP, serverport);
+            }
+        }
+        private void open(string add,int port)
+        {
+                try
+                {
+                    // A second start while running does nothing.
+                    if (isrun == false)
+                    {
+                        IPAddress localAddr = IPAddress.Parse(add);
+
+                        server = new TcpListener(localAddr, port);
+                        server.Start();// 开始侦听新的连接
+                        Thread t = new Thread(Accept);
+                        t.IsBackground = true;
+                        t.Start();// 开个新线程等待连接
+                        isrun = true;
+                        
+                         Trace.WriteLine("服务器开始启动：" + localAddr.ToString() + ":" + port.ToString(), "sys");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Trace.WriteLine(ex);
+                    throw ex;
+                }
+        }
+        private void AcceptCallback(object o)
+        {
+            TcpListener server = o as TcpListener;
+            try
+            {
+                while (isrun)
+                {
+                    Thread.Sleep(100);
+                    if (!server.Pending())
+                    {
+                        continue;
+                    }
+                    else
+                    {
+                        TCPClientHandle newClient;
+                        TcpClient c = server.AcceptTcpClient();// 请求到达，接受
+                        newClient = new TCPClientHandle(c);
+                        Thread t = new Thread(newClient.senddata);
+                        t.IsBackground = true;
+                        t.Start();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine(ex);//监听到此结束
+            }
+        }
+        /// <summary>
+        /// Polls Pending every 300 ms so a stopped listener ends the loop; on failure it waits 2 s
+        /// and reopens.
+        /// </summary>
+        public void Accept()
+        {
+            while (isrun)
+            {
+                try
+                {
+                    Thread.Sleep(300);
+                    if (!server.Pending())
+                    {
+                        continue;
+                    }
+                    TCPClientHandle newClient;
+                    TcpClient c = server.AcceptTcpClient();
+                    try
+                    {
+                        newClient = new TCPClientHandle(c);
+                        if (newClient != null)
+                        {
+                            Thread t = new Thread(newClient.senddata);
+                            t.IsBackground = true;
+                            t.Start();
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Trace.WriteLine(ex);
+                        continue;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Trace.WriteLine(ex);
+                    isrun = false;
+                    Trace.WriteLine("服务器重启：", "sys");
+                    Thread.Sleep(2000);
+                    open(serverIP, serverport);
+                }
+            }
+        }
+        public void Stop()
+        {
+            if (isrun)
+            {
+                server.Stop();
+                isrun = false;
+            }
+        }
+        public static string byteToHexStr(byte[] bytes)
+        {
+            string returnStr = "";
+            if (bytes != null)
+            {
+                for (int i = 0; i < bytes.Length; i++)
+                {
+                    returnStr += bytes[i].ToString("X2");
+                }
+            }
+            return returnStr;
+        }
+    }
+}
