@@ -6,7 +6,7 @@ namespace ModbusLib
     /// CRC-16 with the reflected polynomial 0xA001 and initial value 0xFFFF, as used for Modbus RTU
     /// frames and for the pushed data frames.
     /// </summary>
-    class CRC
+    public class CRC
     {
         /// <summary>
         /// Covers bytes 0 to length-1; the low byte of the result goes first on the wire.
@@ -50,6 +50,14 @@ namespace ModbusLib
             }
 
             return reg_crc;
+        }
+        /// <summary>
+        /// CRC of bytes start to end inclusive, low byte first, as the FID frames carry it.
+        /// </summary>
+        public static byte[] CalculateCrc(byte[] data, int start, int end)
+        {
+            UInt32 crc = CRC16(data, start, end + 1);
+            return new byte[] { (byte)(crc & 0xFF), (byte)(crc >> 8) };
         }
         /// <summary>
         /// Accepts only an 8-byte request whose last two bytes, read little-endian, match the CRC

@@ -5,6 +5,7 @@ using System.IO;
 using System.IO.Ports;
 using System.Xml;
 using System.Threading;
+using ModbusLib;
 
 namespace TelveZa
 {

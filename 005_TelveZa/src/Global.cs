@@ -21,6 +21,24 @@ namespace TelveZa
             AT_Yang = 2,//样气
         };
 
+        /// <summary>
+        /// PcVersion 的取值：0 为桌面版；WindowsCE 版不弹出 MessageBox
+        /// </summary>
+        public enum Version
+        {
+            Desktop = 0,
+            WindowsCE = 1,
+        };
+
+        /// <summary>
+        /// VOCEntity.AdjustType 的标定曲线类型
+        /// </summary>
+        public enum AdjsutFunctionType
+        {
+            AFT_Linear = 2,//线性
+            AFT_Segment = 3,//分段
+        };
+
 
         //系统参数
         public static JALVEDORIni sysint = new JALVEDORIni();

@@ -1,0 +1,57 @@
+using System.IO;
+using TelveZa;
+using Xunit;
+
+namespace GCAnalyzer.Tests
+{
+    public class AnalysisTests
+    {
+        [Fact]
+        public void RawDataOperate_read_finds_the_peak_in_its_window()
+        {
+            TestData.Compounds();
+            string file = TestData.WriteRawFile(Path.Combine(TestData.TempDir(), "run.txt"),
+                TestData.Signal(2.5, new[] { 0.8, 5.0 }));
+
+            RawData raw = RawDataOperate.read(file);
+
+            VOCEntity ch4 = Assert.Single(raw.vocentity, v => v.Name == "CH4");
+            Assert.InRange(ch4.Rtime, 0.79, 0.81);
+            Assert.InRange(ch4.PeakHeight, 4500, 5500);
+            Assert.InRange(ch4.PeakArea, 12000, 18000);
+            Assert.True(ch4.XPeakStart < 0.8 && ch4.XPeakEnd > 0.8);
+            Assert.Equal(255, ch4.ColorR);
+        }
+
+        [Fact]
+        public void RawDataOperate_read_of_an_empty_file_is_null()
+        {
+            TestData.Compounds();
+            string file = Path.Combine(TestData.TempDir(), "empty.txt");
+            File.WriteAllText(file, "");
+            Assert.Null(RawDataOperate.read(file));
+        }
+
+        [Fact]
+        public void CValue_is_linear_by_area_or_by_height()
+        {
+            TestData.Compounds();
+            bool visshow = false;
+            Assert.Equal(10.5, VOCEntityOperate.CValue("CH4", 10000, 4000, 0, ref visshow), 4);
+            Assert.True(visshow);
+            Assert.Equal(10000f, GlobalJALVEDOR.vocparamlist[0].PeakArea);
+
+            GlobalJALVEDOR.vocparamlist[0].CountType = 1;
+            Assert.Equal(4.5, VOCEntityOperate.CValue("CH4", 10000, 4000), 4);
+        }
+
+        [Fact]
+        public void TCValue_applies_the_secondary_correction()
+        {
+            TestData.Compounds();
+            GlobalJALVEDOR.adjustTwo.Add(new AutoAdjustTwo { name = "CH4", BValue = 1.1, CValue = -0.2 });
+            Assert.Equal(11.35, VOCEntityOperate.TCValue("CH4", 10000, 0), 4);
+            Assert.Equal(2.0, VOCEntityOperate.TCValue("NMHC", 1000, 0), 4);
+        }
+    }
+}

@@ -1,0 +1,107 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using LogOperate;
+using ModbusLib;
+using SQLiteOperate;
+using Xunit;
+
+namespace GCAnalyzer.Tests
+{
+    public class LinkAndStoreTests
+    {
+        public static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        [Fact]
+        public void VOCSqlite_selects_inserted_rows_by_name_and_time_range()
+        {
+            var db = new VOCSqlite(TestData.TempDir());
+            Assert.True(db.open());
+            Assert.Equal(1, db.Insert("2026-12-01 10:00:00", "CH4", 1.5));
+            db.Insert("2026-12-01 11:00:00", "CH4", 2.5);
+            db.Insert("2026-12-01 10:30:00", "NMHC", 0.7);
+
+            db.select("2026-12-01 09:00:00", "2026-12-01 10:45:00", "CH4");
+            var row = Assert.Single(db.ReturnData);
+            Assert.Equal(1.5, row.value);
+            db.selectTimes("2026-12-01 10:00:00", "2026-12-01 11:00:00");
+            Assert.Equal(3, db.ReturnData.Count);
+            db.close();
+        }
+
+        [Fact]
+        public void TcpSlave_answers_a_function_3_read_of_register_0_with_ValueState()
+        {
+            int port = FreePort();
+            var slave = new TcpSlave();
+            slave.tcpStart("127.0.0.1", port);
+            Globaldata.ValueState = 0x1234;
+            try
+            {
+                using (var client = new TcpClient("127.0.0.1", port))
+                {
+                    var s = client.GetStream();
+                    byte[] req = { 0, 1, 0, 0, 0, 6, 1, 3, 0, 0, 0, 1 };
+                    s.Write(req, 0, req.Length);
+                    s.ReadTimeout = 5000;
+                    byte[] resp = new byte[11];
+                    int n = 0;
+                    while (n < resp.Length) n += s.Read(resp, n, resp.Length - n);
+                    Assert.Equal(3, resp[7]);
+                    Assert.Equal(2, resp[8]);
+                    Assert.Equal(0x12, resp[9]);
+                    Assert.Equal(0x34, resp[10]);
+                }
+            }
+            finally { slave.Stop(); }
+        }
+
+        [Fact]
+        public void TcpService_pushes_a_framed_concentration_record_to_a_client()
+        {
+            int port = FreePort();
+            var service = new TcpService();
+            service.tcpStart("127.0.0.1", port);
+            try
+            {
+                using (var client = new TcpClient("127.0.0.1", port))
+                {
+                    var s = client.GetStream();
+                    s.ReadTimeout = 5000;
+                    byte[] buf = new byte[512];
+                    int n = s.Read(buf, 0, buf.Length);
+                    Assert.True(n > 8);
+                    Assert.Equal(new byte[] { 0x7D, 0x7B }, buf.Take(2).ToArray());
+                    Assert.Equal(new byte[] { 0x7D, 0x7D }, buf.Skip(n - 2).Take(2).ToArray());
+                }
+            }
+            finally { service.Stop(); }
+        }
+
+        [Fact]
+        public void LogTraceListener_writes_the_sys_category_into_OperLog()
+        {
+            string dir = TestData.TempDir();
+            LogInit.Instance.path = dir;
+            LogInit.Instance.Init();
+            Trace.WriteLine("started", "sys");
+            Thread.Sleep(300);
+            string log = Directory.GetFiles(dir, "*", SearchOption.AllDirectories)
+                .Where(f => f.Contains("OperLog")).Select(File.ReadAllText).FirstOrDefault();
+            Trace.Listeners.Clear();
+            Assert.NotNull(log);
+            Assert.Contains("started", log);
+        }
+    }
+}
