@@ -296,13 +296,12 @@ namespace TelveZa
                         asEx.IsFull= Utility.GetbitValue(bit, 29);
                         asEx.IsMinArea=Utility.GetbitValue(bit, 28);
                         asEx.IsMinPeakH=Utility.GetbitValue(bit, 27);
-                        // strEs[15] is read both as StdGUnti and as the zero value, so the four
-                        // extra fields that ECCWrite appends after StdGUnti land at 16 to 19 but
-                        // are read from 15 to 18; the last appended field is never read back.
-                        asEx.zero = Convert.ToDouble(strEs[15]);
-                        asEx.Full = Convert.ToDouble(strEs[16]);
-                        asEx.MinArea = Convert.ToDouble(strEs[17]);
-                        asEx.MinPeakH = Convert.ToDouble(strEs[18]);
+                        // The four extra fields that ECCWrite appends after StdGUnti are at 16
+                        // to 19.
+                        asEx.zero = Convert.ToDouble(strEs[16]);
+                        asEx.Full = Convert.ToDouble(strEs[17]);
+                        asEx.MinArea = Convert.ToDouble(strEs[18]);
+                        asEx.MinPeakH = Convert.ToDouble(strEs[19]);
                         GlobalJALVEDOR.adjustasEx.Add(asEx);
 
                         List<AdjustPoint> listAdjp = new List<AdjustPoint>();
