@@ -44,10 +44,11 @@ namespace ModbusLib
 
                         server = new TcpListener(localAddr, port);
                         server.Start();// 开始侦听新的连接
+                        // isrun is set before the thread starts, since Accept loops only while it is true.
+                        isrun = true;
                         Thread t = new Thread(Accept);
                         t.IsBackground = true;
                         t.Start();// 开个新线程等待连接
-                        isrun = true;
                         
                          Trace.WriteLine("服务器开始启动：" + localAddr.ToString() + ":" + port.ToString(), "sys");
                     }

@@ -25,10 +25,11 @@ namespace ModbusLib
                     server = new TcpListener(localAddr, intport);
                     server.Start();
                     // 开始侦听新的连接
+                    // isrun is set before the thread starts, since Accept loops only while it is true.
+                    isrun = true;
                     Thread t = new Thread(Accept);
                     t.Start();
                     // 开个新线程等待连接
-                    isrun = true;
                 }
             }
             catch (Exception ex)
