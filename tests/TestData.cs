@@ -37,6 +37,17 @@ namespace GCAnalyzer.Tests
             return file;
         }
 
+        /// <summary>
+        /// xunit's AppDomain base directory has no trailing separator, while the program joins
+        /// BaseDirectory + "CKVsys.ini": the shipped files are copied to those joined names.
+        /// </summary>
+        public static void ShippedFiles()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            foreach (string name in new[] { "CKVsys.ini", "COMFID.config" })
+                if (!dir.EndsWith("/")) File.Copy(Path.Combine(dir, name), dir + name, true);
+        }
+
         public static string TempDir()
         {
             string dir = Path.Combine(Path.GetTempPath(), "gc-tests-" + Guid.NewGuid().ToString("N"));
