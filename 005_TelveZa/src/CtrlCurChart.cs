@@ -362,8 +362,9 @@ namespace TelveZa
             // Clear called before the control loads will hit a null list.
             XYPoints = new List<double[]>();
             Entitys = new List<VOCEntity>();
-            // The pen takes LineColor as it is at this point, before LineColor is set to Red
-            // below. Later changes to LineColor do not reach the pen.
+            // The pen takes LineColor as it is at this point. Later changes to LineColor do not
+            // reach the pen.
+            LineColor = Color.Red;
             PenLine = new Pen(LineColor, 1);
             PenLine.StartCap = System.Drawing.Drawing2D.LineCap.Round;
             PenLine.EndCap = System.Drawing.Drawing2D.LineCap.Round;
@@ -373,7 +374,6 @@ namespace TelveZa
             
             XMajorCount = 5;
             XMinorCount = 5;
-            LineColor = Color.Red;
             XTitle = "时间轴";
             YTitle = "信号强度";
 
