@@ -41,6 +41,7 @@ namespace TelveZa
             SetECCVocEntiy(GlobalJALVEDOR.EccConfPath);
             SetIngredient(GlobalJALVEDOR.FolderConfHist+@"\" + "Ingredient.ini");
             GlobalComponent.init();
+            SetAlgorithm(AppDomain.CurrentDomain.BaseDirectory + "CKVsys.ini");
             ExteConfig.Instance.read();
             // One SharedSpace value slot is added per ingredient, in the sorted order of
             // IngredientList; slots are appended, so calling vocinit twice leaves duplicates.

@@ -1,0 +1,127 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ModbusLib;
+using SQLiteOperate;
+using TelveZa;
+using Xunit;
+
+namespace GCAnalyzer.Tests
+{
+    /// <summary>
+    /// The program's start, run handling, history and calibration, on the shipped settings.
+    /// </summary>
+    public class ProgramTests
+    {
+        static FromMain StartAndShow()
+        {
+            TestData.ShippedFiles();
+            Program.Startup();
+            GlobalJALVEDOR.PcVersion = (int)GlobalJALVEDOR.Version.WindowsCE;
+            var form = new FromMain();
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true)[0];
+        }
+
+        [Fact]
+        public void Startup_loads_the_shipped_settings()
+        {
+            TestData.ShippedFiles();
+            Program.Startup();
+            Assert.Equal(new[] { "CH4", "NMHC" }, GlobalJALVEDOR.vocparamlist.Select(v => v.Name));
+            Assert.Equal(0.0006f, GlobalJALVEDOR.vocparamlist[0].BValue);
+            Assert.Equal(2, GlobalJALVEDOR.vocparamlist[1].AdjustType);
+            Assert.Equal(new[] { "CH4", "NMHC" }, GlobalJALVEDOR.IngredientList.Select(i => i.name));
+            Assert.Equal("127.0.0.1", GlobalJALVEDOR.hostadd);
+            Assert.True(GlobalJALVEDOR.tcpservice.isrun);
+        }
+
+        [Fact]
+        public void A_run_end_records_the_results_the_raw_file_and_the_push_data()
+        {
+            using (FromMain form = StartAndShow())
+            {
+                DateTime start = DateTime.Now.AddSeconds(-1);
+                bool ended = false;
+                foreach (double[] p in TestData.Signal(2.3, new[] { 0.8, 5.0 }, new[] { 1.8, 3.0 }))
+                {
+                    if (ended = form.AddRunPoint(p)) break;
+                }
+                Assert.True(ended);
+
+                var db = new VOCSqlite(GlobalJALVEDOR.DataBasePath);
+                db.open();
+                db.selectTimes(start.ToString("yyyy-MM-dd HH:mm:ss"), DateTime.Now.AddSeconds(1).ToString("yyyy-MM-dd HH:mm:ss"));
+                db.close();
+                Assert.Contains(db.ReturnData, r => r.name == "CH4" && r.value > 5 && r.area > 10000);
+                Assert.Contains(db.ReturnData, r => r.name == "NMHC" && r.value > 5);
+
+                string day = string.Format("{0}\\样气\\{1:yyyy}年\\{1:MM}月\\{1:dd}日", GlobalJALVEDOR.HistDataPath, DateTime.Now);
+                Assert.Contains(Directory.GetFiles(day), f => Path.GetFileName(f).CompareTo(start.ToString("yyyyMMddHHmmss")) >= 0);
+
+                Assert.Equal(2, Globaldata.tcpGlobaldata.zufen);
+                Assert.InRange(Globaldata.tcpGlobaldata.Ppm1, 5, 15);
+                Assert.InRange(Globaldata.tcpGlobaldata.Ppm2, 5, 15);
+                Assert.Contains(SharedSpace.Data.listValue, d => d.name == "CH4" && d.vale == Globaldata.tcpGlobaldata.Ppm1);
+            }
+        }
+
+        [Fact]
+        public void History_shows_a_raw_data_file_with_its_peaks()
+        {
+            using (FromMain form = StartAndShow())
+            {
+                string file = TestData.WriteRawFile(Path.Combine(TestData.TempDir(), "20261201101010.txt"),
+                    TestData.Signal(2.3, new[] { 1.8, 3.0 }));
+                form.ShowHistory(file);
+                var chart = Find<CtrlHistChart>(form, "ctrlHistChart1");
+                Assert.Equal("20261201101010.txt", chart.FileName);
+                Assert.Equal(2760, chart.XYPoints.Count);
+                VOCEntity nmhc = Assert.Single(chart.Entitys, v => v.Name == "NMHC");
+                Assert.InRange(nmhc.Rtime, 1.79, 1.81);
+            }
+        }
+
+        [Fact]
+        public void A_calibration_level_added_through_FromAdjustAdd_is_saved()
+        {
+            using (FromMain form = StartAndShow())
+            {
+                string std = GlobalJALVEDOR.FolderConfHist + "\\Calibrationdel.std";
+                string saved = File.ReadAllText(std);
+                string file = TestData.WriteRawFile(Path.Combine(TestData.TempDir(), "cal.txt"),
+                    TestData.Signal(2.3, new[] { 0.8, 5.0 }, new[] { 1.8, 3.0 }));
+                var timer = new Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    var dialog = Application.OpenForms.OfType<FromAdjustAdd>().FirstOrDefault();
+                    var grid = dialog == null ? null : Find<DataGridView>(dialog, "dataGridView1");
+                    if (grid == null || grid.Rows.Count < 2) return;
+                    timer.Stop();
+                    foreach (DataGridViewRow row in grid.Rows) row.Cells["Column2"].Value = "10.00";
+                    Find<Button>(dialog, "button1").PerformClick();
+                };
+                timer.Start();
+                try
+                {
+                    form.AddCalibration(file, "");
+                    string text = File.ReadAllText(std);
+                    Assert.Contains("ECCD0=0,浓度1,10,", text);
+                    Assert.Equal(1, GlobalJALVEDOR.vocparamlist[0].AdjustPoint.Count);
+                    Assert.InRange(GlobalJALVEDOR.vocparamlist[0].AdjustPoint[0].OrigData[0].Measured, 12000, 18000);
+                }
+                finally
+                {
+                    File.WriteAllText(std, saved);
+                }
+            }
+        }
+    }
+}
