@@ -85,6 +85,7 @@ namespace LorvaDex
             this.Controls.Add(this.label1);
             this.Name = "wtcurve";
             this.Size = new System.Drawing.Size(521, 125);
+            this.Load += new System.EventHandler(this.wtcurve_Load);
             this.ResumeLayout(false);
             this.PerformLayout();
 
