@@ -16,15 +16,17 @@ namespace GCAnalyzer.Tests
     public static class TestData
     {
         /// <summary>
-        /// 1200 points a minute with Gaussian peaks (retention time, height in mV, sigma 0.02 min).
+        /// 1200 points a minute with Gaussian peaks (retention time, height in mV, sigma 0.02 min)
+        /// on a 0.2 mV baseline with a little fixed noise.
         /// </summary>
         public static List<double[]> Signal(double minutes, params double[][] peaks)
         {
             var points = new List<double[]>();
+            var noise = new Random(1);
             for (int i = 0; i < minutes * 1200; i++)
             {
                 double t = i * 0.000833333;
-                double v = 0.2 + peaks.Sum(p => p[1] * Math.Exp(-Math.Pow(t - p[0], 2) / (2 * 0.02 * 0.02)));
+                double v = 0.2 + (noise.NextDouble() - 0.5) * 0.01 + peaks.Sum(p => p[1] * Math.Exp(-Math.Pow(t - p[0], 2) / (2 * 0.02 * 0.02)));
                 points.Add(new[] { t, v });
             }
             return points;

@@ -1,0 +1,133 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using JalroDex;
+using LorvaDex;
+using ModbusLib;
+using SQLiteOperate;
+using ZalriRa;
+using Xunit;
+
+namespace GCAnalyzer.Tests
+{
+    /// <summary>
+    /// The libraries the program does not run itself: LorvaDex, ZalriRa's AlgorithmProcess,
+    /// SQLiteOperate's backup and queries, JalroDex on the LibModbus stand-in.
+    /// </summary>
+    public class LibraryTests
+    {
+        [Fact]
+        public void wtcurve_sets_its_scale_on_load_and_draws_points()
+        {
+            using (var form = new Form())
+            {
+                var curve = new wtcurve();
+                form.Controls.Add(curve);
+                form.Show();
+                Application.DoEvents();
+                Assert.Equal("30-", curve.Controls.Find("MixTemp", true)[0].Text);
+                Assert.Equal("80-", curve.Controls.Find("MidTemp", true)[0].Text);
+                Assert.Equal("130-", curve.Controls.Find("MaxTemp", true)[0].Text);
+                curve.DrawPoint(40, 60);
+                var picture = curve.Controls.Find("Drawboard", true)[0].Controls.OfType<PictureBox>().Single();
+                Assert.NotNull(picture.Image);
+            }
+        }
+
+        [Fact]
+        public void AlgorithmProcess_finds_both_peaks_and_refuses_short_data_or_a_window_past_it()
+        {
+            GlobalComponent.init();
+            GlobalComponent.timeStart = 0.1;
+            GlobalComponent.timeEnd = 2.9;
+            var data = TestData.Signal(3, new[] { 0.8, 5.0 }, new[] { 1.8, 3.0 });
+            var process = new AlgorithmProcess();
+            Assert.True(process.process(data));
+            Assert.Equal(2, process.Recomponent.Count);
+            Assert.InRange(process.Recomponent[0].Rtime, 0.77, 0.83);
+            Assert.InRange(process.Recomponent[1].Rtime, 1.77, 1.83);
+            Assert.True(process.Recomponent[0].PeakH > process.Recomponent[1].PeakH);
+
+            Assert.False(new AlgorithmProcess().process(data.Take(49).ToList()));
+            GlobalComponent.timeEnd = 3.5;
+            Assert.False(new AlgorithmProcess().process(data));
+        }
+
+        [Fact]
+        public void VOCSqlite_backs_up_finds_by_id_and_clears()
+        {
+            string dir = TestData.TempDir();
+            var db = new VOCSqlite(dir);
+            Assert.True(db.open());
+            db.InsertTran(new[] { 1.5, 2.5 }.Select(v => new TranType { Time = "2026-12-01 10:00:00", name = "CH4", value = v, area = v * 1000 }).ToList());
+
+            db.DbBackPath(dir);
+            db.backtoDB();
+            string backup = Assert.Single(Directory.GetFiles(dir, "cemsRecord*.db"));
+            string copydir = Directory.CreateDirectory(Path.Combine(dir, "copy")).FullName;
+            File.Move(backup, Path.Combine(copydir, "Record2.db"));
+            var copy = new VOCSqlite(copydir);
+            Assert.True(copy.open());
+            copy.select("select * from EntityRecord");
+            Assert.Equal(new[] { 1.5, 2.5 }, copy.ReturnData.Select(r => r.value));
+            copy.close();
+
+            db.selectid(2);
+            Assert.Equal(2500, Assert.Single(db.ReturnData).area);
+            db.clearDB();
+            db.select("select * from EntityRecord");
+            Assert.Empty(db.ReturnData);
+            db.close();
+        }
+
+        [Fact]
+        public void TCPMaster_reads_ValueState_from_TcpSlave_and_fails_on_a_closed_port()
+        {
+            int port = LinkAndStoreTests.FreePort();
+            var slave = new TcpSlave();
+            slave.tcpStart("127.0.0.1", port);
+            Globaldata.ValueState = 4321;
+            try
+            {
+                var master = new TCPMaster();
+                ushort[] buf = new ushort[1];
+                Assert.Equal(1, master.ReadHoldingReg(1, 1, "127.0.0.1", (ushort)port, ref buf));
+                Assert.Equal(4321, buf[0]);
+                Assert.Equal(-1, master.ReadHoldingReg(1, 1, "127.0.0.1", (ushort)LinkAndStoreTests.FreePort(), ref buf));
+            }
+            finally { slave.Stop(); }
+        }
+
+        [Fact]
+        public void RTUMaster_write_reaches_the_RTUSlave_callback_over_a_socat_pair()
+        {
+            Environment.SetEnvironmentVariable("LIBMODBUS_SERIAL", "/tmp/gctest-com%d");
+            File.Delete("/tmp/gctest-com2");
+            Process socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=/tmp/gctest-com1 pty,raw,echo=0,link=/tmp/gctest-com2") { UseShellExecute = false });
+            TextWriter console = Console.Out;
+            var output = new StringWriter();
+            try
+            {
+                for (int i = 0; i < 50 && !File.Exists("/tmp/gctest-com2"); i++) Thread.Sleep(100);
+                var slave = new RTUSlave(2, 9600);
+                slave.CModbusSlave485Init(0, 100, 0, 100);
+                var master = new RTUMaster(1, 9600, 0, 1000);
+                Assert.Equal(0, master.ModbusOpen());
+                Console.SetOut(output);
+                Assert.Equal(1, master.WriteHoldingReg(1, 5, 777));
+                for (int i = 0; i < 20 && !output.ToString().Contains("value:777"); i++) Thread.Sleep(100);
+                master.ModbusClose();
+                GC.KeepAlive(slave);
+                Assert.Contains("adder:4 value:777", output.ToString());
+            }
+            finally
+            {
+                Console.SetOut(console);
+                socat.Kill();
+            }
+        }
+    }
+}
