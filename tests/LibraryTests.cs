@@ -8,6 +8,7 @@ using JalroDex;
 using LorvaDex;
 using ModbusLib;
 using SQLiteOperate;
+using SpaceM;
 using ZalriRa;
 using Xunit;
 
@@ -81,6 +82,20 @@ namespace GCAnalyzer.Tests
             db.select("select * from EntityRecord");
             Assert.Empty(db.ReturnData);
             db.close();
+        }
+
+        [Fact]
+        public void SpaceM_lists_the_day_folders_the_program_writes_and_deletes_one()
+        {
+            string root = TestData.TempDir() + "/";
+            string old = root + DateTime.Now.ToString("yyyy年/MM月/dd日");
+            TestData.WriteRawFile(old + "/run.txt", TestData.Signal(0.1));
+            var pr = new process();
+            SpaceInfo day = Assert.Single(pr.GetDirectoryTwoTime(root, 1));
+            Assert.Equal(old, day.filestr);
+            Assert.Equal(old, Assert.Single(pr.GetDirectoryTwoTime(root)).filestr);
+            pr.DelFile(day.filestr);
+            Assert.False(Directory.Exists(old));
         }
 
         [Fact]

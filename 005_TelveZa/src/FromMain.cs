@@ -109,13 +109,7 @@ namespace TelveZa
             {
                 bool visshow = false;
                 VOCEntityOperate.CValue(rc.name, rc.area, rc.PeakH, 0, ref visshow);
-                VOCEntity voc = new VOCEntity();
-                voc.Name = rc.name;
-                voc.XPeakStart = rc.startTime;
-                voc.XPeakEnd = rc.endTime;
-                voc.PeakArea = (float)rc.area;
-                voc.PeakHeight = (float)rc.PeakH;
-                voc.Rtime = rc.Rtime;
+                VOCEntity voc = RawDataOperate.Peak(rc);
                 voc.Value = (float)VOCEntityOperate.CValue(rc.name, rc.area, rc.PeakH);
                 voc.TValue = (float)VOCEntityOperate.TCValue(rc.name, rc.area, rc.PeakH);
                 voc.ValueTime = runtime;

@@ -58,8 +58,7 @@ namespace TelveZa
             foreach (ReComponent rc in algorithm.Recomponent)
             {
                 VOCEntity conf = GlobalJALVEDOR.vocparamlist.Find(s => s.Name == rc.name);
-                VOCEntity voc = new VOCEntity();
-                voc.Name = rc.name;
+                VOCEntity voc = Peak(rc);
                 voc.StartTime = conf.StartTime;
                 voc.EndTime = conf.EndTime;
                 voc.ColorR = conf.ColorR;
@@ -71,14 +70,25 @@ namespace TelveZa
                 voc.PeakAreaUnit = conf.PeakAreaUnit;
                 voc.PeakHeightUnit = conf.FIDPeakUnit;
                 voc.ValueUnit = conf.ValueUnit;
-                voc.PeakArea = (float)rc.area;
-                voc.PeakHeight = (float)rc.PeakH;
-                voc.Rtime = rc.Rtime;
-                voc.XPeakStart = rc.startTime;
-                voc.XPeakEnd = rc.endTime;
                 rawdata.vocentity.Add(voc);
             }
             return rawdata;
+        }
+
+        /// <summary>
+        /// A compound holding one analysis result: its name, peak bounds, area, height and
+        /// retention time.
+        /// </summary>
+        public static VOCEntity Peak(ReComponent rc)
+        {
+            VOCEntity voc = new VOCEntity();
+            voc.Name = rc.name;
+            voc.XPeakStart = rc.startTime;
+            voc.XPeakEnd = rc.endTime;
+            voc.PeakArea = (float)rc.area;
+            voc.PeakHeight = (float)rc.PeakH;
+            voc.Rtime = rc.Rtime;
+            return voc;
         }
     }
 }
