@@ -307,8 +307,8 @@ namespace TelveZa
                 string allFile = saveFileDialog1.FileName.ToString();
                 // The chosen path is split so each substance gets its own file with the name
                 // prefixed, e.g. C:\out\a.csv becomes C:\out\NAME-a.csv.
-                string fileName = allFile.Substring(allFile.LastIndexOf("\\") + 1);
-                string folderName = allFile.Substring(0, allFile.LastIndexOf("\\"));
+                string fileName = Path.GetFileName(allFile);
+                string folderName = Path.GetDirectoryName(allFile);
                 foreach (VOCEntity p in GlobalJALVEDOR.vocparamlist) //将需要趋势显示的对象放入图表中
                 {
                     SQLdata.select(TimeStart.ToString("yyyy-MM-dd HH:mm:ss "), TimeEnd.ToString("yyyy-MM-dd HH:mm:ss"), p.Name);
