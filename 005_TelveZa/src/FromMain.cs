@@ -196,7 +196,11 @@ namespace TelveZa
             RawData rawdata = RawDataOperate.read(file);
             if (rawdata != null)
             {
-                rawdata.vocentity.ForEach(ctrlHistChart1.AddItem);
+                foreach (VOCEntity voc in rawdata.vocentity)
+                {
+                    voc.Value = (float)VOCEntityOperate.CValue(voc.Name, voc.PeakArea, voc.PeakHeight);
+                    ctrlHistChart1.AddItem(voc);
+                }
             }
             ctrlHistChart1.FileName = Path.GetFileName(file);
             if (GlobalJALVEDOR.HistXYAuto && points.Count > 0)
