@@ -527,7 +527,7 @@ namespace TelveZa
 
         private long GetRealX(float gx)
         {
-            return (long)((gx - GAxisLeft) / XK + XMin);
+            return (long)((gx - GAxisLeft) / XK) + XMin;
         }
 
         private double GetRealY(float gy)
