@@ -94,6 +94,7 @@ namespace TelveZa
             // 
             this.ctrlCurChart1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.ctrlCurChart1.Name = "ctrlCurChart1";
+            this.ctrlCurChart1.zoom = true;
             // 
             // tabPage2
             // 
