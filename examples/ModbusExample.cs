@@ -34,6 +34,9 @@ namespace Examples
 
             string pattern = Environment.GetEnvironmentVariable("LIBMODBUS_SERIAL") ?? "/tmp/gcmodbus-com%d";
             string com1 = pattern.Replace("%d", "1"), com2 = pattern.Replace("%d", "2");
+            // links left by an earlier run (Kill gives socat no time to remove them) go first
+            File.Delete(com1);
+            File.Delete(com2);
             Process socat = Process.Start(new ProcessStartInfo("socat", string.Format("pty,raw,echo=0,link={0} pty,raw,echo=0,link={1}", com1, com2)) { UseShellExecute = false });
             try
             {
@@ -42,7 +45,15 @@ namespace Examples
                 rtuslave.CModbusSlave485Init(0, 100, 0, 100);
                 RTUMaster rtumaster = new RTUMaster(1, 9600, 0, 1000);
                 rtumaster.ModbusOpen();
-                Console.WriteLine("RTUMaster wrote register 5 = 777 to RTUSlave: returned {0}", rtumaster.WriteHoldingReg(1, 5, 777));
+                // the slave replies before its callback prints: its line is caught and waited for
+                TextWriter console = Console.Out;
+                StringWriter callback = new StringWriter();
+                Console.SetOut(callback);
+                int written = rtumaster.WriteHoldingReg(1, 5, 777);
+                for (int i = 0; i < 20 && !callback.ToString().Contains("value:777"); i++) Thread.Sleep(100);
+                Console.SetOut(console);
+                Console.WriteLine("RTUMaster wrote register 5 = 777 to RTUSlave: returned {0}", written);
+                Console.Write(callback);
                 rtumaster.ModbusClose();
                 GC.KeepAlive(rtuslave);
             }

@@ -8,7 +8,8 @@
  * terminator: its digits and dots are read) and port it is given; fnLibModbus485 opens an RTU
  * master on serial port N. Slaves: fnLibModbusSlaveInit / fnLibModbusSlave485Init start a server
  * on a thread of its own; requests for the registered holding-register and coil ranges call the
- * C# callbacks (read for each address, write for each written value; protocol addresses).
+ * C# callbacks (read for each address, write for each written value; protocol addresses). A
+ * serial slave's server ends when its port goes away.
  * Return values are libmodbus's: the count done, or -1 on failure.
  *
  * Settings (environment): LIBMODBUS_SERIAL, the device path of serial port N as a printf pattern
@@ -221,6 +222,8 @@ static void *serve(void *arg)
             modbus_close(s->ctx);
             connected = 0;
         }
+        else if (rc == -1 && (errno == EIO || errno == ECONNRESET || errno == EBADF))
+            break;  /* the serial port is gone (its other end closed): the server ends */
     }
     return NULL;
 }
