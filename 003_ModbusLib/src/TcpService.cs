@@ -122,6 +122,8 @@ namespace ModbusLib
                 }
                 catch (Exception ex)
                 {
+                    // Stop clears isrun first: the stopped listener's exception ends the loop
+                    if (!isrun) break;
                     Trace.WriteLine(ex);
                     isrun = false;
                     Trace.WriteLine("服务器重启：", "sys");
@@ -134,8 +136,8 @@ namespace ModbusLib
         {
             if (isrun)
             {
-                server.Stop();
                 isrun = false;
+                server.Stop();
             }
         }
         public static string byteToHexStr(byte[] bytes)
