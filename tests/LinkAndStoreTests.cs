@@ -68,7 +68,7 @@ namespace GCAnalyzer.Tests
         }
 
         [Fact]
-        public void TcpService_pushes_a_framed_concentration_record_to_a_client()
+        public void TcpService_pushes_a_framed_concentration_record_to_a_client_until_stopped()
         {
             int port = FreePort();
             var service = new TcpService();
@@ -85,6 +85,9 @@ namespace GCAnalyzer.Tests
                     Assert.Equal(new byte[] { 0x7D, 0x7B }, buf.Take(2).ToArray());
                     Assert.Equal(new byte[] { 0x7D, 0x7D }, buf.Skip(n - 2).Take(2).ToArray());
                 }
+                service.Stop();
+                Thread.Sleep(2500);  // past the 2 s after which a failed listener is reopened
+                Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", port));
             }
             finally { service.Stop(); }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using ModbusLib;
 using SQLiteOperate;
@@ -86,6 +87,52 @@ namespace GCAnalyzer.Tests
                 Assert.Equal(2760, chart.XYPoints.Count);
                 VOCEntity nmhc = Assert.Single(chart.Entitys, v => v.Name == "NMHC");
                 Assert.InRange(nmhc.Rtime, 1.79, 1.81);
+                Assert.Equal(0.001 * nmhc.PeakArea, nmhc.Value, 2);
+            }
+        }
+
+        /// <summary>
+        /// Drags with the left button over the middle half of a chart's plot area and returns
+        /// where the drag started and ended, as fractions of the plot's width.
+        /// </summary>
+        static double[] DragOverMiddleHalf(Control chart)
+        {
+            Func<string, float> axis = n => (float)chart.GetType().GetField(n, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
+            float l = axis("GAxisLeft"), r = axis("GAxisRight"), t = axis("GAxisTop"), b = axis("GAxisBottom");
+            int x1 = (int)(l + (r - l) / 4), x2 = (int)(l + (r - l) * 3 / 4), y1 = (int)(t + (b - t) / 4), y2 = (int)(t + (b - t) * 3 / 4);
+            foreach (var ev in new[] { Tuple.Create("OnMouseDown", x1, y1), Tuple.Create("OnMouseMove", x2, y2), Tuple.Create("OnMouseUp", x2, y2) })
+            {
+                typeof(Control).GetMethod(ev.Item1, BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(chart, new object[] { new MouseEventArgs(MouseButtons.Left, 1, ev.Item2, ev.Item3, 0) });
+            }
+            return new double[] { (x1 - l) / (r - l), (x2 - l) / (r - l) };
+        }
+
+        [Fact]
+        public void Dragging_zooms_the_live_and_the_trend_chart_to_the_dragged_range()
+        {
+            using (FromMain form = StartAndShow())
+            {
+                var live = Find<CtrlCurChart>(form, "ctrlCurChart1");
+                live.XAxisAuto = live.YAxisAuto = false;
+                live.XMax = 2.5;
+                live.YMax = 9;
+                live.Refresh();
+                double xmin = live.XMin, xspan = live.XMax - live.XMin;
+                double[] f = DragOverMiddleHalf(live);
+                Assert.InRange(live.XMin, xmin + f[0] * xspan - 0.01, xmin + f[0] * xspan + 0.01);
+                Assert.InRange(live.XMax, xmin + f[1] * xspan - 0.01, xmin + f[1] * xspan + 0.01);
+
+                Find<TabControl>(form, "tabControl1").SelectedIndex = 2;
+                var trend = Find<ChartTotal>(form, "chartTotal1");
+                trend.XMax = DateTime.Today.AddHours(5).Ticks;  // the 3-hour real-time window
+                trend.XMin = DateTime.Today.AddHours(2).Ticks;
+                trend.YMax = 15;
+                trend.Refresh();
+                long start = trend.XMin, span = trend.XMax - trend.XMin;
+                f = DragOverMiddleHalf(trend);
+                Assert.InRange(trend.XMin, start + (long)(f[0] * span) - TimeSpan.TicksPerMinute, start + (long)(f[0] * span) + TimeSpan.TicksPerMinute);
+                Assert.InRange(trend.XMax, start + (long)(f[1] * span) - TimeSpan.TicksPerMinute, start + (long)(f[1] * span) + TimeSpan.TicksPerMinute);
             }
         }
 
