@@ -1022,6 +1022,7 @@ namespace TelveZa
                             FIDSerialPort.Instance.Port.Handshake = (Handshake)Enum.Parse(typeof(Handshake), xe.InnerText);
 
                     }
+                    reader.Close();
 
                 }
                 catch (Exception ex)
