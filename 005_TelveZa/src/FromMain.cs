@@ -108,6 +108,7 @@ namespace TelveZa
             foreach (ReComponent rc in GlobalJALVEDOR.vocAlgorithm.Recomponent)
             {
                 bool visshow = false;
+                // 峰面积、峰高存入组分配置；浓度取下面带表达式的 CValue
                 VOCEntityOperate.CValue(rc.name, rc.area, rc.PeakH, 0, ref visshow);
                 VOCEntity voc = RawDataOperate.Peak(rc);
                 voc.Value = (float)VOCEntityOperate.CValue(rc.name, rc.area, rc.PeakH);
@@ -193,7 +194,7 @@ namespace TelveZa
             ctrlHistChart1.Clear();
             ctrlHistChart1.ClearItem();
             ctrlHistChart1.AddPointList(points);
-            RawData rawdata = RawDataOperate.read(file);
+            RawData rawdata = RawDataOperate.analysis(points);
             if (rawdata != null)
             {
                 foreach (VOCEntity voc in rawdata.vocentity)

@@ -22,8 +22,8 @@ namespace TelveZa
     public class RawDataOperate
     {
         /// <summary>
-        /// Reads the file's points, analyses them over the configured compound windows with a new
-        /// VOCAlgorithm and returns one VOCEntity per result; null when the file holds no point.
+        /// Reads the file's points and analyses them (see analysis); null when the file holds no
+        /// point.
         /// </summary>
         public static RawData read(string file)
         {
@@ -37,6 +37,15 @@ namespace TelveZa
             cda.setFileName(file);
             cda.openFile();
             cda.readData(ref points);
+            return analysis(points);
+        }
+
+        /// <summary>
+        /// Analyses one run's points over the configured compound windows with a new VOCAlgorithm
+        /// and returns one VOCEntity per result; null when there is no point.
+        /// </summary>
+        public static RawData analysis(List<double[]> points)
+        {
             if (points == null || points.Count == 0)
             {
                 return null;
