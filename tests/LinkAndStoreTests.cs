@@ -62,6 +62,14 @@ namespace GCAnalyzer.Tests
                     Assert.Equal(2, resp[8]);
                     Assert.Equal(0x12, resp[9]);
                     Assert.Equal(0x34, resp[10]);
+
+                    // A read past the register image gets an exception reply with the MBAP header.
+                    byte[] bad = { 0, 2, 0, 0, 0, 6, 1, 3, 0, 200, 0, 1 };
+                    s.Write(bad, 0, bad.Length);
+                    byte[] err = new byte[9];
+                    n = 0;
+                    while (n < err.Length) n += s.Read(err, n, err.Length - n);
+                    Assert.Equal(new byte[] { 0, 2, 0, 0, 0, 3, 1, 0x83, 2 }, err);
                 }
             }
             finally { slave.Stop(); }
@@ -73,6 +81,11 @@ namespace GCAnalyzer.Tests
             int port = FreePort();
             var service = new TcpService();
             service.tcpStart("127.0.0.1", port);
+            lock (Globaldata.tcpGlobaldata)
+            {
+                Globaldata.tcpGlobaldata.ispudata = false;
+                Globaldata.tcpGlobaldata.warningcount.AddRange(new byte[] { 7, 9 });
+            }
             try
             {
                 using (var client = new TcpClient("127.0.0.1", port))
@@ -84,6 +97,13 @@ namespace GCAnalyzer.Tests
                     Assert.True(n > 8);
                     Assert.Equal(new byte[] { 0x7D, 0x7B }, buf.Take(2).ToArray());
                     Assert.Equal(new byte[] { 0x7D, 0x7D }, buf.Skip(n - 2).Take(2).ToArray());
+
+                    // A second later the temperature frame carries the pending warnings whole.
+                    int m = 0;
+                    while (m < 71) m += s.Read(buf, m, 71 - m);
+                    Assert.Equal(new byte[] { 0x7D, 0x7B, 0x08, 0x66 }, buf.Take(4).ToArray());
+                    Assert.Equal(new byte[] { 2, 7, 9 }, buf.Skip(64).Take(3).ToArray());
+                    Assert.Equal(new byte[] { 0x7D, 0x7D }, buf.Skip(69).Take(2).ToArray());
                 }
                 service.Stop();
                 Thread.Sleep(2500);  // past the 2 s after which a failed listener is reopened

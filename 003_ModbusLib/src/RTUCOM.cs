@@ -53,12 +53,12 @@ namespace ModbusLib
                 while (serialPort.IsOpen)
                 {
                     // The pause lets a whole request arrive before one Read takes it; only the
-                    // first 8 bytes are handled.
+                    // first 8 bytes are handled, and a read of fewer is dropped.
                     Thread.Sleep(900);
                     byte[] buff = new byte[serialPort.ReadBufferSize];
                     int rd = serialPort.Read(buff, 0, buff.Length);
                     byte[] req = new byte[8];
-                    if (buff.Length >= 8)
+                    if (rd >= 8)
                     {
                       Buffer.BlockCopy(buff, 0, req, 0, req.Length);
                         byte[] reqrev = tcpreceive.GetReceive(req, defdata);
@@ -71,11 +71,22 @@ namespace ModbusLib
             catch (Exception ex)
             {
                 // On any error the port is closed and reopened after 5 s on a new thread, so this
-                // thread ends.
+                // thread ends; while the port cannot be opened, the open is tried every 5 s.
                 serialPort.Close();
-                Thread.Sleep(5000);
-                receivData();
-                Trace.WriteLine(ex);                
+                Trace.WriteLine(ex);
+                while (true)
+                {
+                    Thread.Sleep(5000);
+                    try
+                    {
+                        receivData();
+                        break;
+                    }
+                    catch (Exception e)
+                    {
+                        Trace.WriteLine(e);
+                    }
+                }
             }
         }
     }

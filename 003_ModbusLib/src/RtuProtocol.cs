@@ -19,9 +19,9 @@ namespace ModbusLib
                     // Register address and count are big-endian on the wire, so the bytes are
                     // swapped before BitConverter reads them.
                     byte[] Staddr = new byte[2] { request[3], request[2] };
-                    int saddr = BitConverter.ToInt16(Staddr, 0);
+                    int saddr = BitConverter.ToUInt16(Staddr, 0);
                     byte[] stNum = new byte[2] { request[5], request[4] };
-                    int sNum = BitConverter.ToInt16(stNum, 0);
+                    int sNum = BitConverter.ToUInt16(stNum, 0);
                     switch(request[1])
                     {
                         case 0x03:

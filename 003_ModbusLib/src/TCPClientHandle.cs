@@ -40,8 +40,9 @@ namespace ModbusLib
                         }
                         else
                         {
-                            ws.Write(Globaldata.tcpGlobaldata.getdata06(), 0, Globaldata.tcpGlobaldata.getdata06().Length);
-
+                            // getdata06 clears the warnings it sends, so the frame is built once.
+                            byte[] frame = Globaldata.tcpGlobaldata.getdata06();
+                            ws.Write(frame, 0, frame.Length);
                         }
                         // ispudata forces an extra concentration frame now and restarts the
                         // 30-tick count.

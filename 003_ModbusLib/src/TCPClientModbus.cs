@@ -54,6 +54,9 @@ namespace ModbusLib
                         senddata(rbuffer);                   
                     }
                 }
+                // The connection is done: the client and its streams are closed.
+                ws.Close();
+                client.Close();
             }
             catch (Exception ex)
             {

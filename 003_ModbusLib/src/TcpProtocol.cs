@@ -19,9 +19,9 @@ namespace ModbusLib
                 if (request.Length >= 12)
                 {
                     byte[] Staddr = new byte[2] { request[9], request[8] };
-                    int saddr = BitConverter.ToInt16(Staddr, 0);
+                    int saddr = BitConverter.ToUInt16(Staddr, 0);
                     byte[] stNum = new byte[2] { request[11], request[10] };
-                    int sNum = BitConverter.ToInt16(stNum, 0);
+                    int sNum = BitConverter.ToUInt16(stNum, 0);
                     switch (request[7])
                     {
                         case 0x03:
@@ -31,7 +31,7 @@ namespace ModbusLib
                             {
                                 if (saddr > data.Length || (saddr + sNum) * 2 > data.Length)
                                 {
-                                    Error(request[0], request[1], 0x02, ref rec);
+                                    Error(request, 0x02, ref rec);
                                     break;
                                 }
                                 else
@@ -56,12 +56,12 @@ namespace ModbusLib
                             }
                             else
                             {
-                                Error(request[0], request[1], 0X03, ref rec);
+                                Error(request, 0X03, ref rec);
                                 break;
                             }                            
                             break;
                         default:
-                            Error(request[0], request[1], 0x01, ref rec);                            
+                            Error(request, 0x01, ref rec);                            
                             break;
                     }
                     
@@ -78,16 +78,18 @@ namespace ModbusLib
             }
         }
         //special code retuen
-        private void Error(byte add, byte req, byte err, ref byte[] errbyte)
+        private void Error(byte[] request, byte err, ref byte[] errbyte)
         {
             try
             {
-                // The TCP exception reply stays 5 bytes with the request's first two bytes, not an
-                // MBAP header.
-                errbyte = new byte[5];
-                errbyte[0] = add;
-                errbyte[1] = (byte)(req + 0x80);
-                errbyte[2] = Convert.ToByte(err);
+                // The TCP exception reply is the request's MBAP header with a length of 3, then
+                // the function code plus 0x80 and the exception code.
+                errbyte = new byte[9];
+                Buffer.BlockCopy(request, 0, errbyte, 0, 7);
+                errbyte[4] = 0;
+                errbyte[5] = 3;
+                errbyte[7] = (byte)(request[7] + 0x80);
+                errbyte[8] = Convert.ToByte(err);
      
             }
             catch (Exception ex)

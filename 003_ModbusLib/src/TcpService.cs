@@ -88,8 +88,8 @@ namespace ModbusLib
             }
         }
         /// <summary>
-        /// Polls Pending every 300 ms so a stopped listener ends the loop; on failure it waits 2 s
-        /// and reopens.
+        /// Polls Pending every 300 ms so a stopped listener ends the loop; on failure it stops the
+        /// listener, waits 2 s and reopens it on a new accept thread.
         /// </summary>
         public void Accept()
         {
@@ -126,9 +126,19 @@ namespace ModbusLib
                     if (!isrun) break;
                     Trace.WriteLine(ex);
                     isrun = false;
+                    server.Stop();
                     Trace.WriteLine("服务器重启：", "sys");
                     Thread.Sleep(2000);
-                    open(serverIP, serverport);
+                    // open starts a new accept thread, so this one ends; a failed open has
+                    // already been traced by open and leaves the service stopped.
+                    try
+                    {
+                        open(serverIP, serverport);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                    break;
                 }
             }
         }

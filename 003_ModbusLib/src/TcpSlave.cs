@@ -42,10 +42,10 @@ namespace ModbusLib
                 server = new TcpListener(localAddr, 502);
                 server.Start();
                 // 开始侦听新的连接
+                isrun = true;
                 Thread t = new Thread(Accept);
                 t.Start();
                 // 开个新线程等待连接
-                isrun = true;
             }
         }
         public void Accept()
