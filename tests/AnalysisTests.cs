@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using TelveZa;
 using Xunit;
 
@@ -30,6 +32,32 @@ namespace GCAnalyzer.Tests
             string file = Path.Combine(TestData.TempDir(), "empty.txt");
             File.WriteAllText(file, "");
             Assert.Null(RawDataOperate.read(file));
+        }
+
+        [Fact]
+        public void VOCAlgorithm_gives_a_compound_the_same_peak_whatever_was_analysed_before_it()
+        {
+            ZalriRa.GlobalComponent.init();
+            var data = TestData.Signal(2.5, new[] { 0.8, 5.0 }, new[] { 1.8, 3.0 });
+            var both = new ZalriRa.VOCAlgorithm();
+            both.addComponet(new ZalriRa.Component { name = "A", startTime = 0.7, endTime = 1.1 });
+            both.addComponet(new ZalriRa.Component { name = "B", startTime = 1.75, endTime = 2.2 });
+            Assert.True(both.analysis(data));
+            var alone = new ZalriRa.VOCAlgorithm();
+            alone.addComponet(new ZalriRa.Component { name = "B", startTime = 1.75, endTime = 2.2 });
+            Assert.True(alone.analysis(data));
+            Assert.Equal(alone.Recomponent[0].endP, both.Recomponent[1].endP);
+            Assert.Equal(alone.Recomponent[0].area, both.Recomponent[1].area);
+        }
+
+        [Fact]
+        public void linearSmooth_averages_the_original_values_and_leaves_them_unchanged()
+        {
+            var points = new List<double[]>();
+            foreach (double v in new double[] { 0, 0, 0, 10, 0, 0, 0, 0 }) points.Add(new[] { points.Count, v });
+            List<double[]> smooth = ZalriRa.Utility.linearSmooth(points);
+            Assert.Equal(new double[] { 0, 1, 2, 2, 2, 2, 0, -2 }, smooth.Select(p => p[1]).ToArray());
+            Assert.Equal(10, points[3][1]);
         }
 
         [Fact]

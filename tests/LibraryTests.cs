@@ -58,6 +58,27 @@ namespace GCAnalyzer.Tests
         }
 
         [Fact]
+        public void AlgorithmProcess_run_again_keeps_earlier_results_and_slicing_mode_2_ends_in_the_full_data()
+        {
+            GlobalComponent.init();
+            GlobalComponent.timeStart = 0.1;
+            GlobalComponent.timeEnd = 2.9;
+            GlobalComponent.peakslicing = 2;
+            var data = TestData.Signal(3, new[] { 0.8, 5.0 }, new[] { 1.8, 3.0 });
+            var process = new AlgorithmProcess();
+            Assert.True(process.process(data));
+            Assert.True(process.process(data));
+            Assert.Equal(4, process.Recomponent.Count);
+            for (int i = 0; i < 2; i++)
+            {
+                ReComponent first = process.Recomponent[i], again = process.Recomponent[i + 2];
+                Assert.Equal(new[] { first.startP, first.peakP, first.endP }, new[] { again.startP, again.peakP, again.endP });
+                Assert.InRange(data[first.peakP][0], first.Rtime - 0.01, first.Rtime + 0.01);
+                Assert.Equal(first.endP, first.drawP2);
+            }
+        }
+
+        [Fact]
         public void VOCSqlite_backs_up_finds_by_id_and_clears()
         {
             string dir = TestData.TempDir();

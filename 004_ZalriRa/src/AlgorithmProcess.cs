@@ -86,11 +86,12 @@ namespace ZalriRa
                     List<Peak> pData = this.peakprocess(ptime, filter, filterD1);
 
                     // All indices produced here are relative to orlData; they are shifted by start
-                    // only in the loop below.
+                    // only in the loop below, which takes only this call's results from first on.
+                    int first = rcp.Count;
                     this.algorithm(pData, filterD2, orlData);
 
                     // Backwards removal keeps the remaining indices valid while items are deleted.
-                    for (int i = rcp.Count-1; i >= 0; i--)
+                    for (int i = rcp.Count-1; i >= first; i--)
                     {
                         if (rcp[i].PeakH < GlobalComponent.peakH || rcp[i].area < GlobalComponent.peakA)
                         {
@@ -98,7 +99,7 @@ namespace ZalriRa
                         }
                     }
 
-                    for (int i = 0; i < rcp.Count; i++)
+                    for (int i = first; i < rcp.Count; i++)
                     {
                         switch (GlobalComponent.peakslicing)
                         {
@@ -107,12 +108,16 @@ namespace ZalriRa
                                 // sample equal to the start level to close the peak.
                                 rcp[i].drawP1 = rcp[i].startP + start;
                                 List<double[]> posdata = filter.GetRange(rcp[i].peakP, filter.Count - rcp[i].peakP - 1);
-                                // FindLastIndex returns an index inside posdata, relative to peakP
-                                // and without the start offset.
+                                // FindLastIndex returns an index inside posdata, so peakP and the
+                                // start offset are added to reach the full data.
                                 rcp[i].drawP2 = posdata.FindLastIndex(s => s[1] == filter[rcp[i].startP][1]);
                                 if (rcp[i].drawP2 == -1)
                                 {
                                     rcp[i].drawP2 = rcp[i].endP + start;
+                                }
+                                else
+                                {
+                                    rcp[i].drawP2 += rcp[i].peakP + start;
                                 }
                                 break;
                             case 2:
@@ -133,8 +138,7 @@ namespace ZalriRa
                                     // the point is 34 + start.
                                     rcp[i].drawP1 = negdata.Count - neg - 1 + start;
                                 }
-                                // Unlike the other branches, this value gets no start offset.
-                                rcp[i].drawP2 = rcp[i].endP ;
+                                rcp[i].drawP2 = rcp[i].endP + start;
                                 break;
                             default:
                                 rcp[i].drawP1 = rcp[i].startP+start;

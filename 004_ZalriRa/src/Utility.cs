@@ -8,12 +8,12 @@ namespace ZalriRa
     public class Utility
     {
         /// <summary>
-        /// Five-point smoothing of the value column done in place: curve is the same list as
-        /// smoothdata, so edited values feed later points and the caller's data changes.
+        /// Five-point smoothing of the value column into a copy, so every point is smoothed from
+        /// the original values and the caller's data is left unchanged.
         /// </summary>
         public static List<double[]> linearSmooth(List<double[]> smoothdata)
         {
-            List<double[]> curve = smoothdata;
+            List<double[]> curve = smoothdata.ConvertAll(s => (double[])s.Clone());
             try
             {
                 // Lists of five or fewer points are returned unchanged.

@@ -144,7 +144,7 @@ namespace ZalriRa
                                 minD1 = start.Min(s => s[1]);
                                 
                                 //刨除头部为峰的情况
-                                id1 = orgList.FindIndex(s => s[1] == minD1);
+                                id1 = id1 + start.FindIndex(s => s[1] == minD1);
                                 if (id1 == -1)
                                 {
                                     id1 = 0;
@@ -322,12 +322,14 @@ namespace ZalriRa
 
         /// <summary>
         /// Uses the mean of the first 20 values as a noise level and returns where a run of 12
-        /// non-decreasing values above it begins; lists under 30 points give 0.
+        /// non-decreasing values above it begins; lists under 30 points give 0, their noise level
+        /// taken from the values there are.
         /// </summary>
         private int PeakStart( List<double[]> data)
         {
             if (data.Count < 30)
             {
+                detection = Math.Round(data.Take(20).Select(s => s[1]).DefaultIfEmpty(0).Average(), 3);
                 return 0;
             }
             try{
@@ -344,7 +346,10 @@ namespace ZalriRa
             for (int j=0;j< data.Count-1;j++)
             {
                 if (data[j][1] < detection)
+                {
+                    i = 0;
                     continue;
+                }
                 if(data[j][1]<= data[j+1][1])
                 {
                     i++;
@@ -374,8 +379,8 @@ namespace ZalriRa
         }
 
         /// <summary>
-        /// Smooths data in place, then finds where the curve stays at or below half the noise level
-        /// for 32 samples; n converts the result back to window coordinates.
+        /// Smooths a copy of data, then finds where the curve stays at or below half the noise
+        /// level for 32 samples; n converts the result back to window coordinates.
         /// </summary>
         private int PeakEnd( List<double[]> data, int n)
         {
