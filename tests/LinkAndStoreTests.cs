@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -37,6 +38,16 @@ namespace GCAnalyzer.Tests
             Assert.Equal(1.5, row.value);
             db.selectTimes("2026-12-01 10:00:00", "2026-12-01 11:00:00");
             Assert.Equal(3, db.ReturnData.Count);
+
+            // A batch with a row that cannot be stored is undone, and later inserts still land.
+            db.InsertTran(new List<TranType> {
+                new TranType { Time = "2026-12-01 12:00:00", name = "CH4", value = 3.5 },
+                new TranType { Time = "2026-12-01 12:00:00", name = null, value = 4.5 } });
+            db.Insert("2026-12-01 13:00:00", "CH4", 5.5);
+            db.close();
+            db.open();
+            db.select("2026-12-01 11:30:00", "2026-12-01 14:00:00", "CH4");
+            Assert.Equal(5.5, Assert.Single(db.ReturnData).value);
             db.close();
         }
 

@@ -122,14 +122,15 @@ namespace SQLiteOperate
 
         public void InsertTran(List<TranType> data)
         {
+            SQLiteTransaction sqlTran = null;
             try
             {
                 // A null list throws here and is swallowed by the catch.
                 if (data.Count > 0 && isopen)
                 {
                     // One transaction for the whole batch keeps the inserts fast and
-                    // all-or-nothing; on an exception Commit is never reached.
-                    SQLiteTransaction sqlTran = conn.BeginTransaction();
+                    // all-or-nothing; on an exception it is rolled back.
+                    sqlTran = conn.BeginTransaction();
                     SQLiteCommand cmd = new SQLiteCommand(conn);
                     cmd.Transaction = sqlTran;
                     cmd.CommandText = "insert into EntityRecord values(@id,@time, @name, @value,@area)";
@@ -151,6 +152,8 @@ namespace SQLiteOperate
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.WriteLine(ex);
+                if (sqlTran != null)
+                    sqlTran.Rollback();
             }
         }
 
@@ -187,6 +190,7 @@ namespace SQLiteOperate
                     r.area = reader.IsDBNull(4) ? 0 : reader.GetDouble(4);
                     ReturnData.Add(r);
                 }
+                reader.Close();
             }
             catch (Exception ex)
             {
