@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -35,6 +36,11 @@ namespace GCAnalyzer.Tests
                 curve.DrawPoint(40, 60);
                 var picture = curve.Controls.Find("Drawboard", true)[0].Controls.OfType<PictureBox>().Single();
                 Assert.NotNull(picture.Image);
+                // Each point draws a new image and releases the one shown before.
+                Image shown = picture.Image;
+                curve.DrawPoint(50, 70);
+                Assert.NotSame(shown, picture.Image);
+                Assert.Throws<ArgumentException>(() => shown.Width);
             }
         }
 

@@ -75,7 +75,10 @@ namespace LorvaDex
         private void InitializeGraph()
         {
             // A new bitmap and Graphics are made on every redraw, sized to the panel, and the grey
-            // profile is drawn again before the red curve.
+            // profile is drawn again before the red curve. The previous Graphics is released here,
+            // the previous bitmap by DrawPoint once it is no longer shown.
+            if (objGraphics != null)
+                objGraphics.Dispose();
             objBitmap = new Bitmap(Drawboard.Width, Drawboard.Height);
             objGraphics = Graphics.FromImage(objBitmap);
             objGraphics.Clear(Color.White);
@@ -96,6 +99,7 @@ namespace LorvaDex
                     objCurvePoints[i] = new PointF(X, Y);
                 }
                 objGraphics.DrawCurve(objPen, objCurvePoints, 0.1f);
+                objPen.Dispose();
             }
         }
 
@@ -120,6 +124,7 @@ namespace LorvaDex
                     objCurvePoints[i] = new PointF(X, Y);
                 }
                 objGraphics.DrawCurve(objPen, objCurvePoints, 0.1f);
+                objPen.Dispose();
             }
         }
 
@@ -152,8 +157,11 @@ namespace LorvaDex
             XPoints.Add(x);
             YPoints.Add(y);
             // Each added point repaints the whole image, so the redraw cost grows with the number
-            // of points.
+            // of points; the image shown before is released.
+            Image shown = PB.Image;
             PB.Image = CreateImage();
+            if (shown != null)
+                shown.Dispose();
         }
 
         private void wtcurve_Load(object sender, EventArgs e)
