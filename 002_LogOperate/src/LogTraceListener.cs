@@ -15,6 +15,12 @@ namespace LogOperate
         /// </summary>
         public string FilePath { get; private set; }
 
+        /// <summary>
+        /// The pool threads that write the log files take turns, so an append or a rollover never
+        /// meets another one on the same file.
+        /// </summary>
+        private static readonly object lockFile = new object();
+
         public LogTraceListener(string filePath)
         {
             FilePath = filePath;
@@ -22,58 +28,64 @@ namespace LogOperate
 
         private void WriteLogToFile(string filepath, string filename, string errMsg)
         {
-            try
+            lock (lockFile)
             {
-                // The file name is fixed, so all messages for one category append to the same file
-                // under the folder passed in.
-                string filepathname = string.Format("{0}\\{1}.txt", filepath, filename);
-                if (File.Exists(filepathname))
+                try
                 {
-                    FileInfo fileinfo = new FileInfo(filepathname);
-                    // 100k
-                    if (fileinfo.Length > 1024 * 100)
+                    // The file name is fixed, so all messages for one category append to the same
+                    // file under the folder passed in.
+                    string filepathname = string.Format("{0}\\{1}.txt", filepath, filename);
+                    if (File.Exists(filepathname))
                     {
-                        // Once the file passes 102400 bytes, it is renamed with a
-                        // second-resolution timestamp, e.g. ErrLog_20240101120000.txt. The next
-                        // append then starts a fresh file under the original name.
-                        Directory.Move(filepathname, string.Format("{0}\\{1}_{2}.txt", filepath, filename, DateTime.Now.ToString("yyyyMMddHHmmss")));
-                        File.Delete(filepathname);
-                        // Pausing for a second keeps a second rollover in the same second from
-                        // reusing the timestamped name.
-                        Thread.Sleep(1000);
+                        FileInfo fileinfo = new FileInfo(filepathname);
+                        // 100k
+                        if (fileinfo.Length > 1024 * 100)
+                        {
+                            // Once the file passes 102400 bytes, it is renamed with a
+                            // second-resolution timestamp, e.g. ErrLog_20240101120000.txt. The
+                            // next append then starts a fresh file under the original name.
+                            Directory.Move(filepathname, string.Format("{0}\\{1}_{2}.txt", filepath, filename, DateTime.Now.ToString("yyyyMMddHHmmss")));
+                            File.Delete(filepathname);
+                            // Pausing for a second keeps a second rollover in the same second
+                            // from reusing the timestamped name.
+                            Thread.Sleep(1000);
+                        }
                     }
+                    // Any IO failure, such as a locked file or a rename collision, is only printed
+                    // to the console below, so that log line is lost and never retried.
+                    File.AppendAllText(filepathname, errMsg + "\r\n");
                 }
-                // Any IO failure, such as a locked file or a rename collision, is swallowed below,
-                // so that log line is lost and never retried.
-                File.AppendAllText(filepathname, errMsg + "\r\n");
-            }
-            catch
-            {
-                Console.WriteLine();
+                catch (Exception e)
+                {
+                    Console.WriteLine(e.Message + e.StackTrace);
+                }
             }
         }
 
         private void WriteCSVToFile(string filepath, string filename, string errMsg)
         {
-            try
+            lock (lockFile)
             {
-                string filepathname = string.Format("{0}\\{1}.csv", filepath, filename);
-                if (File.Exists(filepathname))
+                try
                 {
-                    FileInfo fileinfo = new FileInfo(filepathname);
-                    // 1000k
-                    if (fileinfo.Length > 1024 * 1000)
+                    string filepathname = string.Format("{0}\\{1}.csv", filepath, filename);
+                    if (File.Exists(filepathname))
                     {
-                        Directory.Move(filepathname, string.Format("{0}\\{1}_{2}.csv", filepath, filename, DateTime.Now.ToString("yyyyMMddHHmmss")));
-                        File.Delete(filepathname);
-                        Thread.Sleep(1000);
+                        FileInfo fileinfo = new FileInfo(filepathname);
+                        // 1000k
+                        if (fileinfo.Length > 1024 * 1000)
+                        {
+                            Directory.Move(filepathname, string.Format("{0}\\{1}_{2}.csv", filepath, filename, DateTime.Now.ToString("yyyyMMddHHmmss")));
+                            File.Delete(filepathname);
+                            Thread.Sleep(1000);
+                        }
                     }
+                    File.AppendAllText(filepathname, errMsg + "\r\n");
                 }
-                File.AppendAllText(filepathname, errMsg + "\r\n");
-            }
-            catch
-            {
-                Console.WriteLine();
+                catch (Exception e)
+                {
+                    Console.WriteLine(e.Message + e.StackTrace);
+                }
             }
         }
 
@@ -184,9 +196,8 @@ namespace LogOperate
 
             //异步的方式添加日志
             ThreadPool.QueueUserWorkItem(WriteErrLog, msg);
-            // Writes run on thread-pool threads with no ordering, and several workers may touch
-            // the same file at once. The short sleep spaces queued items out but does not
-            // guarantee order or exclusive access.
+            // Writes run on thread-pool threads with no ordering; they take turns on the files.
+            // The short sleep spaces queued items out but does not guarantee order.
             Thread.Sleep(5);
         }
 
