@@ -123,6 +123,17 @@ namespace GCAnalyzer.Tests
             Assert.Equal(old, Assert.Single(pr.GetDirectoryTwoTime(root)).filestr);
             pr.DelFile(day.filestr);
             Assert.False(Directory.Exists(old));
+
+            // SpaceStop ends the clean-up thread, and SpaceStart runs a new one.
+            var space = new SpaceThread(root, 500, 3);
+            var field = typeof(SpaceThread).GetField("SThread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            space.SpaceStart();
+            var monitor = (Thread)field.GetValue(space);
+            space.SpaceStop();
+            Assert.True(monitor.Join(2000));
+            space.SpaceStart();
+            Assert.True(((Thread)field.GetValue(space)).IsAlive);
+            space.SpaceStop();
         }
 
         [Fact]

@@ -386,8 +386,7 @@ namespace SpaceM
         {
             try
             {
-                // Only the event is set, and Monitor never waits on it, so this call does not stop
-                // the loop.
+                // Monitor waits on this event between passes, so setting it ends the loop.
                 datamre.Set();
             }
             catch (Exception e)
@@ -420,12 +419,13 @@ namespace SpaceM
                             return;
                         }
 
-                        if (DateTime.Now.Minute % 59 == 0)
+                        // A job still running from the minute before is left to finish.
+                        if (DateTime.Now.Minute % 59 == 0 && !TimerDel.IsBusy)
                         {
                             //删除时间超过月份
                             TimerDel.RunWorkerAsync();
                         }
-                        if (DateTime.Now.Minute % 30 == 0)
+                        if (DateTime.Now.Minute % 30 == 0 && !Space_Del.IsBusy)
                         {
                             //大小不足修改----------
                             Space_Del.RunWorkerAsync();
@@ -433,9 +433,13 @@ namespace SpaceM
 
                     }
 
-                    // Sleeping a full minute makes each trigger minute match about once. Drift can
-                    // occasionally skip a minute or hit the same one twice.
-                    Thread.Sleep(60000);
+                    // Waiting a full minute makes each trigger minute match about once. Drift can
+                    // occasionally skip a minute or hit the same one twice. SpaceStop ends the wait
+                    // and the loop.
+                    if (datamre.WaitOne(60000))
+                    {
+                        return;
+                    }
 
                 }
                 catch (Exception e)
@@ -524,15 +528,15 @@ namespace SpaceM
         /// </summary>
         public double filesSize(string path) //递归
         {
+            double size = 0;
             try
             {
-                double size = 0;
                 DirectoryInfo di = new DirectoryInfo(path);
                 FileInfo[] fileInfo = di.GetFiles();
                 foreach (FileInfo fi in fileInfo)
                 {
-                    // Sizes are summed in bytes. Any error inside the tree makes this whole call
-                    // return 0.
+                    // Sizes are summed in bytes. An error inside the tree returns what was summed
+                    // before it.
                     size += fi.Length;
                 }
                 DirectoryInfo[] dirInfo = di.GetDirectories();
@@ -545,7 +549,7 @@ namespace SpaceM
             catch (Exception e)
             {
                 Trace.Write(e);
-                return 0;
+                return size;
             }
         }
 
