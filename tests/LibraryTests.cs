@@ -149,6 +149,10 @@ namespace GCAnalyzer.Tests
                 ushort[] buf = new ushort[1];
                 Assert.Equal(1, master.ReadHoldingReg(1, 1, "127.0.0.1", (ushort)port, ref buf));
                 Assert.Equal(4321, buf[0]);
+                // Input registers take the same 1-based address and the count asked for.
+                ushort[] inputs = { 9, 9 };
+                Assert.Equal(2, master.ReadInputReg(1, 2, "127.0.0.1", (ushort)port, ref inputs));
+                Assert.Equal(new ushort[] { 4321, 0 }, inputs);
                 Assert.Equal(-1, master.ReadHoldingReg(1, 1, "127.0.0.1", (ushort)LinkAndStoreTests.FreePort(), ref buf));
             }
             finally { slave.Stop(); }
@@ -158,7 +162,11 @@ namespace GCAnalyzer.Tests
         public void RTUMaster_write_reaches_the_RTUSlave_callback_over_a_socat_pair()
         {
             Environment.SetEnvironmentVariable("LIBMODBUS_SERIAL", "/tmp/gctest-com%d");
+            File.Delete("/tmp/gctest-com1");
             File.Delete("/tmp/gctest-com2");
+            // An open that fails while the port is missing is tried again by the next one.
+            var master = new RTUMaster(1, 9600, 0, 1000);
+            Assert.Equal(-1, master.ModbusOpen());
             Process socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=/tmp/gctest-com1 pty,raw,echo=0,link=/tmp/gctest-com2") { UseShellExecute = false });
             TextWriter console = Console.Out;
             var output = new StringWriter();
@@ -167,14 +175,22 @@ namespace GCAnalyzer.Tests
                 for (int i = 0; i < 50 && !File.Exists("/tmp/gctest-com2"); i++) Thread.Sleep(100);
                 var slave = new RTUSlave(2, 9600);
                 slave.CModbusSlave485Init(0, 100, 0, 100);
-                var master = new RTUMaster(1, 9600, 0, 1000);
                 Assert.Equal(0, master.ModbusOpen());
                 Console.SetOut(output);
                 Assert.Equal(1, master.WriteHoldingReg(1, 5, 777));
                 for (int i = 0; i < 20 && !output.ToString().Contains("value:777"); i++) Thread.Sleep(100);
-                master.ModbusClose();
-                GC.KeepAlive(slave);
                 Assert.Contains("adder:4 value:777", output.ToString());
+
+                // A closed slave gives the port up to the next one.
+                slave.CModbusSlave485Close();
+                Thread.Sleep(500);
+                var next = new RTUSlave(2, 9600);
+                next.CModbusSlave485Init(0, 100, 0, 100);
+                Assert.Equal(1, master.WriteHoldingReg(1, 6, 778));
+                for (int i = 0; i < 20 && !output.ToString().Contains("value:778"); i++) Thread.Sleep(100);
+                master.ModbusClose();
+                next.CModbusSlave485Close();
+                Assert.Contains("adder:5 value:778", output.ToString());
             }
             finally
             {

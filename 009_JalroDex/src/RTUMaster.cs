@@ -127,12 +127,15 @@ namespace JalroDex
                 BaudRate = uBaudRate;
                 timeout = utimeout;
                 parity = Parity;
+                // A port already open on this object is closed first, so its handle is released.
+                if (openflag)
+                    ModbusClose();
                 // The native open writes the handle through the ref argument; flag is the
                 // library's return code and is passed back unchanged.
                 flag = fnLibModbus485(Port, BaudRate, parity, timeout, ref hModbusHandle);
-                // openflag is set even when flag reports failure, so a later parameterless
-                // ModbusOpen will not retry the open.
-                openflag=true;
+                // openflag is set only when the open succeeded, so a later parameterless
+                // ModbusOpen retries a failed one.
+                openflag = flag == 0;
             }
             catch (Exception e)
             {
@@ -152,7 +155,7 @@ namespace JalroDex
                 if (openflag == false)
                 {
                     flag = fnLibModbus485(Port, BaudRate, parity, timeout, ref hModbusHandle);
-                    openflag = true;
+                    openflag = flag == 0;
                 }
             }
             catch (Exception e)
@@ -225,7 +228,7 @@ namespace JalroDex
             try
             {
                 if (hModbusHandle != 0)
-                    state = fnReadInputStatus(hModbusHandle, slaveaddress, addr, num, buf, ip, wport);
+                    state = fnReadInputStatus(hModbusHandle, slaveaddress, (UInt16)(addr - 1), num, buf, ip, wport);
             }
             catch
             {
@@ -265,7 +268,7 @@ namespace JalroDex
             try
             {
                 if (hModbusHandle != 0)
-                    state = fnReadInputReg(hModbusHandle, slaveaddress, addr, num, buf, ip, wport);
+                    state = fnReadInputReg(hModbusHandle, slaveaddress, (UInt16)(addr - 1), num, buf, ip, wport);
             }
             catch
             {
@@ -362,7 +365,7 @@ namespace JalroDex
             try
             {
                 if (hModbusHandle != 0)
-                    flag = fnMaskWriteReg(hModbusHandle, slaveaddress, addr, amask, omask, ip, wport);
+                    flag = fnMaskWriteReg(hModbusHandle, slaveaddress, (UInt16)(addr - 1), amask, omask, ip, wport);
             }
             catch
             {
@@ -384,7 +387,7 @@ namespace JalroDex
             try
             {
                 if (hModbusHandle != 0)
-                    flag = fnReadWriteMultipleRegs(hModbusHandle, slaveaddress, waddr, wnum, raddr, rnum, buf, ip, wport);
+                    flag = fnReadWriteMultipleRegs(hModbusHandle, slaveaddress, (UInt16)(waddr - 1), wnum, (UInt16)(raddr - 1), rnum, buf, ip, wport);
             }
             catch
             {

@@ -54,8 +54,7 @@ namespace JalroDex
             hModbusHandle = fnLibModbusSlave485Init(port, baudrate);
         }
         /// <summary>
-        /// The port is closed only when the object is finalized, so it stays open until garbage
-        /// collection.
+        /// Closes the port unless CModbusSlave485Close already did.
         /// </summary>
         ~RTUSlave()
         {
@@ -67,6 +66,25 @@ namespace JalroDex
             {
                 Console.WriteLine("Slave 退出出现Bug");
             }
+        }
+
+        /// <summary>
+        /// Closes the port, so another slave can open it; returns the native close result, or 0
+        /// if the call threw.
+        /// </summary>
+        public UInt32 CModbusSlave485Close()
+        {
+            UInt32 flag = 0;
+            try
+            {
+                flag = fnLibModbusSlaveClose(hModbusHandle);
+                GC.SuppressFinalize(this);
+            }
+            catch
+            {
+                Console.WriteLine("Slave 退出出现Bug");
+            }
+            return flag;
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace JalroDex
         [DllImport("LibModbus.dll")]
         private static extern int fnReadInputStatus(UInt32 handle,
                                                     byte slaveaddress, UInt16 address, UInt16 num,
-                                                    [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] char[] dest,
+                                                    [In, Out, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] char[] dest,
                                                     byte[] Ip,
                                                     UInt16 wTcpPort);
 
@@ -77,7 +77,7 @@ namespace JalroDex
 
         //LibModbus的返回端点编号功能函数
         [DllImport("LibModbus.dll")]
-        private static extern int fnReportSlaveID(UInt32 handle, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] char[] src,
+        private static extern int fnReportSlaveID(UInt32 handle, [In, Out, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] char[] src,
                                                   byte[] Ip,
                                                   UInt16 wTcpPort);
 
@@ -100,11 +100,6 @@ namespace JalroDex
         private static extern void fnLibModbusClose(uint handle);
         #endregion
             
-        /// <summary>
-        /// Scratch buffer used by ReadInputReg; values other than index 0 are never returned to
-        /// callers.
-        /// </summary>
-        ushort[] dest = new ushort[] { 0, 0, 0x0003, 0x0004, 0x0005, 0x0006, 0x0007, 0x0008, 0x0009, 0x0000 };
         private UInt32 hModbusHandle;
 
         public TCPMaster()
@@ -146,9 +141,9 @@ namespace JalroDex
         {
             int flag = 0;  
             byte[] addrs;
-            // The IP string is sent as UTF-16 bytes without a terminating zero, so the native side
-            // must know the length or find one.
-            addrs = Encoding.Unicode.GetBytes(ip);
+            // The IP string is sent as UTF-16 bytes ending in a zero character, as the native side
+            // reads it up to that zero.
+            addrs = Encoding.Unicode.GetBytes(ip + "\0");
             // Address goes from 1-based to 0-based; addr 1 is sent as 0.
             flag = fnReadCoilStatus(hModbusHandle, 1, (UInt16)(addr - 1), num, buf, addrs, wport);
             return flag;
@@ -162,9 +157,8 @@ namespace JalroDex
         {
             int state = 0;
             byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip);
-            // num is ignored: exactly one input is read, with addr unshifted.
-            state = fnReadInputStatus(hModbusHandle, 1, addr, 1, buf, addrs, wport);
+            addrs = Encoding.Unicode.GetBytes(ip + "\0");
+            state = fnReadInputStatus(hModbusHandle, 1, (UInt16)(addr - 1), num, buf, addrs, wport);
             return state;
         }
 
@@ -177,7 +171,7 @@ namespace JalroDex
         {
             int state = -1;
             byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip);
+            addrs = Encoding.Unicode.GetBytes(ip + "\0");
             // Only this method catches exceptions, returning -1; the others let them propagate.
             try
             {
@@ -198,11 +192,8 @@ namespace JalroDex
         {
             int state = 0;
             byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip);
-            // Reads one register into the shared dest array and copies only the first value into
-            // buf, whatever num is.
-            state = fnReadInputReg(hModbusHandle, 1, addr, 1, dest, addrs, wport);
-            buf[0] = dest[0];
+            addrs = Encoding.Unicode.GetBytes(ip + "\0");
+            state = fnReadInputReg(hModbusHandle, 1, (UInt16)(addr - 1), num, buf, addrs, wport);
             return state;
         }
 
@@ -214,7 +205,7 @@ namespace JalroDex
         {
             int flag = 0;
             byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip);
+            addrs = Encoding.Unicode.GetBytes(ip + "\0");
             flag = fnWriteSingleCoil(hModbusHandle, 1, (UInt16)(addr - 1), state, addrs, wport);
             return flag;
         }
@@ -227,7 +218,7 @@ namespace JalroDex
         {
             int flag = 0;
             byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip);
+            addrs = Encoding.Unicode.GetBytes(ip + "\0");
             flag = fnWriteHoldingReg(hModbusHandle, 1, (UInt16)(addr - 1), state, addrs, wport);
 
             return flag;
@@ -242,7 +233,7 @@ namespace JalroDex
         {
             int flag = 0;
             byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip);
+            addrs = Encoding.Unicode.GetBytes(ip + "\0");
             flag = fnWriteMultipleRegs(hModbusHandle, 1, (UInt16)(addr - 1), num, buf, addrs, wport);
             return flag;
         }
@@ -254,7 +245,7 @@ namespace JalroDex
         {
             int state = 0;
             byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip);
+            addrs = Encoding.Unicode.GetBytes(ip + "\0");
             state = fnReportSlaveID(hModbusHandle, buf, addrs, wport);
             return state;
         }
@@ -268,9 +259,8 @@ namespace JalroDex
         {
             int flag = 0;
             byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip);
-            // addr goes out unshifted, unlike WriteHoldingReg.
-            flag = fnMaskWriteReg(hModbusHandle, 1, addr, amask, omask, addrs, wport);
+            addrs = Encoding.Unicode.GetBytes(ip + "\0");
+            flag = fnMaskWriteReg(hModbusHandle, 1, (UInt16)(addr - 1), amask, omask, addrs, wport);
             
             return flag;
         }
@@ -286,9 +276,9 @@ namespace JalroDex
         {
             int flag = 0;
             byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip);
-            // waddr and raddr are passed unshifted, and buf receives the read values.
-            flag = fnReadWriteMultipleRegs(hModbusHandle, 1, waddr, wnum, raddr, rnum, buf, addrs, wport);
+            addrs = Encoding.Unicode.GetBytes(ip + "\0");
+            // buf receives the read values.
+            flag = fnReadWriteMultipleRegs(hModbusHandle, 1, (UInt16)(waddr - 1), wnum, (UInt16)(raddr - 1), rnum, buf, addrs, wport);
             return flag;
         }
 

@@ -47,7 +47,7 @@ namespace JalroDex
             hModbusHandle = fnLibModbusSlaveInit();
         }
         /// <summary>
-        /// Finalizer closes the handle a second time if CModbusSlaveClose already ran.
+        /// Closes the handle unless CModbusSlaveClose already did.
         /// </summary>
         ~TCPSlave()
         {
@@ -62,7 +62,8 @@ namespace JalroDex
         }
         
         /// <summary>
-        /// Returns the native close result, or 0 if the call threw.
+        /// Returns the native close result, or 0 if the call threw; the finalizer then leaves the
+        /// handle alone.
         /// </summary>
         public UInt32 CModbusSlaveClose()
         {
@@ -70,7 +71,7 @@ namespace JalroDex
             try
             {
                 flag = fnLibModbusSlaveClose(hModbusHandle);
-                
+                GC.SuppressFinalize(this);
             }
             catch
             {

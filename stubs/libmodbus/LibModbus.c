@@ -4,12 +4,13 @@
  * maps LibModbus.dll to it) with the functions JalroDex declares; the Modbus work is handed to
  * Debian's libmodbus.
  *
- * Masters: fnLibModbus gives a TCP handle, and each call connects to the IP (UTF-16 bytes with no
- * terminator: its digits and dots are read) and port it is given; fnLibModbus485 opens an RTU
- * master on serial port N. Slaves: fnLibModbusSlaveInit / fnLibModbusSlave485Init start a server
- * on a thread of its own; requests for the registered holding-register and coil ranges call the
- * C# callbacks (read for each address, write for each written value; protocol addresses). A
- * serial slave's server ends when its port goes away.
+ * Masters: fnLibModbus gives a TCP handle, and each call connects to the IP (UTF-16 bytes ending
+ * in a zero character: its digits and dots are read) and port it is given; fnLibModbus485 opens an
+ * RTU master on serial port N. Slaves: fnLibModbusSlaveInit / fnLibModbusSlave485Init start a
+ * server on a thread of its own; requests for the registered holding-register and coil ranges call
+ * the C# callbacks (read for each address, write for each written value; protocol addresses). A
+ * serial slave's server ends when its port goes away, or within 0.2 s of fnLibModbusSlaveClose,
+ * and then closes the port; a closed handle is forgotten.
  * Return values are libmodbus's: the count done, or -1 on failure.
  *
  * Settings (environment): LIBMODBUS_SERIAL, the device path of serial port N as a printf pattern
@@ -225,6 +226,7 @@ static void *serve(void *arg)
         else if (rc == -1 && (errno == EIO || errno == ECONNRESET || errno == EBADF))
             break;  /* the serial port is gone (its other end closed): the server ends */
     }
+    if (!s->tcp) modbus_close(s->ctx);
     return NULL;
 }
 
@@ -243,6 +245,8 @@ static uint32_t start_slave(modbus_t *ctx, int tcp)
         if (s->listen_sock == -1) { modbus_free(ctx); free(s); return 0; }
     } else {
         modbus_set_slave(ctx, 1);
+        /* receive gives up every 0.2 s, so the server sees a close */
+        modbus_set_indication_timeout(ctx, 0, 200000);
         if (modbus_connect(ctx) == -1) { modbus_free(ctx); free(s); return 0; }
     }
     pthread_mutex_lock(&table_lock);
@@ -295,9 +299,14 @@ uint32_t fnLibModbusSlaveClose(uint32_t handle)
 {
     slave_t *s = get_slave(handle);
     if (!s) return 0;
+    pthread_mutex_lock(&table_lock);
+    slaves[handle] = NULL;
+    pthread_mutex_unlock(&table_lock);
     s->closing = 1;
-    /* the server thread is blocked in accept or receive: shutting the sockets down ends it */
-    if (s->tcp) shutdown(s->listen_sock, SHUT_RDWR);
-    shutdown(modbus_get_socket(s->ctx), SHUT_RDWR);
+    /* a TCP server thread is blocked in accept or receive: shutting the sockets down ends it */
+    if (s->tcp) {
+        shutdown(s->listen_sock, SHUT_RDWR);
+        shutdown(modbus_get_socket(s->ctx), SHUT_RDWR);
+    }
     return 1;
 }
