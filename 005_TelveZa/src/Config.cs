@@ -205,12 +205,13 @@ namespace TelveZa
             String configPath = string.Format("{0}CKAxisRange.config", AppDomain.CurrentDomain.BaseDirectory);
             if (File.Exists(configPath))
             {
+                XmlReader reader = null;
                 try
                 {
                     XmlDocument xmldoc = new XmlDocument();
                     XmlReaderSettings settings = new XmlReaderSettings();
                     settings.IgnoreComments = true;//忽略文档里面的注释
-                    XmlReader reader = XmlReader.Create(configPath, settings);
+                    reader = XmlReader.Create(configPath, settings);
                     xmldoc.Load(reader);//加载Xml文件
                     // A missing node gives null here and throws; the catch is reached with
                     // whatever values were already set.
@@ -265,13 +266,15 @@ namespace TelveZa
                         }
                   
                     }
-                    // A parse error skips this Close, so the reader is left open.
                     reader.Close();
                     xmldoc = null;
                 }
                 catch (Exception ex)
                 {
                     Trace.WriteLine(ex);
+                    // A parse error skips the Close above, so the reader is closed here.
+                    if (reader != null)
+                        reader.Close();
                 }
             }
         }

@@ -39,6 +39,7 @@ namespace TelveZa
         /// </summary>
         public void read()
         {
+            XmlReader reader = null;
             try
             {
                 // The file lives under FolderConfHist; read and Save build the same path so they
@@ -53,7 +54,7 @@ namespace TelveZa
                     XmlReaderSettings set = new XmlReaderSettings();
                     set.IgnoreComments = true;//忽略文档里面的注释
                     // 加载指定的xml文件
-                    XmlReader reader = XmlReader.Create(fileName, set);
+                    reader = XmlReader.Create(fileName, set);
                     xmlDoc.Load(reader);
                     // The layout expected is VALDADOR/Cfg with PARAMETER, NMHCcfgSave and any
                     // number of AutoMessage children; it matches what Save writes.
@@ -157,7 +158,6 @@ namespace TelveZa
                             GlobalJALVEDOR.autoVlue.Add(autovalue);
                         }
                     }
-                    // The reader is only closed on success; after an exception it is left open.
                     reader.Close();
                 }
 
@@ -165,8 +165,10 @@ namespace TelveZa
             catch (Exception e)
             {
                 // Errors are only traced, so a broken file leaves a mix of loaded and default
-                // values with no sign to the user.
+                // values with no sign to the user. The reader is closed here after an exception.
                 System.Diagnostics.Trace.Write(e);
+                if (reader != null)
+                    reader.Close();
             }
         }
         /// <summary>

@@ -11,7 +11,7 @@ namespace TelveZa
         /// 声明INI文件的写操作函数 WritePrivateProfileString()
         /// </summary> 
         [DllImport("kernel32")]
-        private static extern long WritePrivateProfileString(string section, string key, string value, string filePath);
+        private static extern int WritePrivateProfileString(string section, string key, string value, string filePath);
         /// <summary>
         /// 声明INI文件的读操作函数 GetPrivateProfileString()
         /// </summary>
