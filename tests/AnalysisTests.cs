@@ -32,6 +32,10 @@ namespace GCAnalyzer.Tests
             string file = Path.Combine(TestData.TempDir(), "empty.txt");
             File.WriteAllText(file, "");
             Assert.Null(RawDataOperate.read(file));
+            // The calibration entries still come one per compound, with no peak.
+            List<AdjustPointEx> entries = FromAdjustAdd.Getajpex(file, "");
+            Assert.Equal(new[] { "CH4", "NMHC" }, entries.Select(a => a.Name));
+            Assert.All(entries, a => Assert.Equal(0f, a.PeakArea));
         }
 
         [Fact]
@@ -80,6 +84,10 @@ namespace GCAnalyzer.Tests
             GlobalJALVEDOR.adjustTwo.Add(new AutoAdjustTwo { name = "CH4", BValue = 1.1, CValue = -0.2 });
             Assert.Equal(11.35, VOCEntityOperate.TCValue("CH4", 10000, 0), 4);
             Assert.Equal(2.0, VOCEntityOperate.TCValue("NMHC", 1000, 0), 4);
+
+            // An expression into another unit converts the value after the input expression.
+            GlobalJALVEDOR.cpdExpressions.Add(new CompoundExpression { Name = "NMHC", IUnit = "ppm", OUnit = "mg/m3", IExpression = "x", OExpression = "x*1.5" });
+            Assert.Equal(3.0, VOCEntityOperate.TCValue("NMHC", 1000, 0), 4);
         }
     }
 }

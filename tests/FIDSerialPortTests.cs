@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using TelveZa;
 using Xunit;
@@ -57,6 +58,35 @@ namespace GCAnalyzer.Tests
             {
                 FIDSerialPort.Instance.Stop();
                 fid.Kill();
+                socat.Kill();
+            }
+        }
+
+        [Fact]
+        public void A_second_Start_keeps_one_poller_which_goes_on_past_a_silent_sampler()
+        {
+            TestData.ShippedFiles();
+            Assert.Null(new FIDSerialPort().GetPoint());
+            string sent = Path.Combine(TestData.TempDir(), "sent.bin");
+            File.Delete("/tmp/gcfid-program");
+            // The sampler end only records what the program sends and never answers.
+            Process socat = Run("socat", "-u pty,raw,echo=0,link=/tmp/gcfid-program CREATE:" + sent);
+            for (int i = 0; i < 50 && !File.Exists("/tmp/gcfid-program"); i++) Thread.Sleep(100);
+            try
+            {
+                FIDSerialPort.Instance.Start();
+                FIDSerialPort.Instance.Start();
+                Thread.Sleep(4500);
+                FIDSerialPort.Instance.Stop();
+                Thread.Sleep(500);
+                string hex = BitConverter.ToString(File.ReadAllBytes(sent));
+                // The first two start-up frames, each sent once: the gas settings, then carrier 1.
+                Assert.Single(Regex.Matches(hex, "7D-7B-01-F5-01-F3-31-66").Cast<Match>());
+                Assert.Single(Regex.Matches(hex, "7D-7B-01-F5-01-F3-32-66").Cast<Match>());
+            }
+            finally
+            {
+                FIDSerialPort.Instance.Stop();
                 socat.Kill();
             }
         }

@@ -97,9 +97,18 @@ namespace GCAnalyzer.Tests
         /// </summary>
         static double[] DragOverMiddleHalf(Control chart)
         {
+            return Drag(chart, 0.25, 0.25, 0.75, 0.75);
+        }
+
+        /// <summary>
+        /// Drags with the left button between two points given as fractions of a chart's plot
+        /// area and returns where the drag started and ended, as fractions of the plot's width.
+        /// </summary>
+        static double[] Drag(Control chart, double fx1, double fy1, double fx2, double fy2)
+        {
             Func<string, float> axis = n => (float)chart.GetType().GetField(n, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
             float l = axis("GAxisLeft"), r = axis("GAxisRight"), t = axis("GAxisTop"), b = axis("GAxisBottom");
-            int x1 = (int)(l + (r - l) / 4), x2 = (int)(l + (r - l) * 3 / 4), y1 = (int)(t + (b - t) / 4), y2 = (int)(t + (b - t) * 3 / 4);
+            int x1 = (int)(l + (r - l) * fx1), x2 = (int)(l + (r - l) * fx2), y1 = (int)(t + (b - t) * fy1), y2 = (int)(t + (b - t) * fy2);
             foreach (var ev in new[] { Tuple.Create("OnMouseDown", x1, y1), Tuple.Create("OnMouseMove", x2, y2), Tuple.Create("OnMouseUp", x2, y2) })
             {
                 typeof(Control).GetMethod(ev.Item1, BindingFlags.NonPublic | BindingFlags.Instance)
@@ -109,7 +118,7 @@ namespace GCAnalyzer.Tests
         }
 
         [Fact]
-        public void Dragging_zooms_the_live_and_the_trend_chart_to_the_dragged_range()
+        public void Dragging_zooms_the_live_and_the_trend_chart_and_a_flat_drag_keeps_the_history_range()
         {
             using (FromMain form = StartAndShow())
             {
@@ -133,6 +142,16 @@ namespace GCAnalyzer.Tests
                 f = DragOverMiddleHalf(trend);
                 Assert.InRange(trend.XMin, start + (long)(f[0] * span) - TimeSpan.TicksPerMinute, start + (long)(f[0] * span) + TimeSpan.TicksPerMinute);
                 Assert.InRange(trend.XMax, start + (long)(f[1] * span) - TimeSpan.TicksPerMinute, start + (long)(f[1] * span) + TimeSpan.TicksPerMinute);
+                using (var unshown = new ChartTotal()) unshown.AddItem(new VOCEntity { Name = "CH4" });
+
+                // A drag along a line on the history chart leaves its Y range as it was.
+                Find<TabControl>(form, "tabControl1").SelectedIndex = 1;
+                var hist = Find<CtrlHistChart>(form, "ctrlHistChart1");
+                hist.XMax = 2.5;
+                hist.YMax = 9;
+                hist.Refresh();
+                Drag(hist, 0.25, 0.5, 0.75, 0.5);
+                Assert.Equal(new[] { 0.0, 9.0 }, new[] { hist.YMin, hist.YMax });
             }
         }
 
@@ -152,7 +171,11 @@ namespace GCAnalyzer.Tests
                     var grid = dialog == null ? null : Find<DataGridView>(dialog, "dataGridView1");
                     if (grid == null || grid.Rows.Count < 2) return;
                     timer.Stop();
-                    foreach (DataGridViewRow row in grid.Rows) row.Cells["Column2"].Value = "10.00";
+                    foreach (DataGridViewRow row in grid.Rows)
+                    {
+                        row.Cells["Column2"].Value = "10.00";
+                        row.Cells["Column6"].Value = "pA";
+                    }
                     Find<Button>(dialog, "button1").PerformClick();
                 };
                 timer.Start();
@@ -163,6 +186,7 @@ namespace GCAnalyzer.Tests
                     Assert.Contains("ECCD0=0,浓度1,10,", text);
                     Assert.Equal(1, GlobalJALVEDOR.vocparamlist[0].AdjustPoint.Count);
                     Assert.InRange(GlobalJALVEDOR.vocparamlist[0].AdjustPoint[0].OrigData[0].Measured, 12000, 18000);
+                    Assert.Equal("pA", GlobalJALVEDOR.vocparamlist[0].FIDUnit);
                 }
                 finally
                 {

@@ -69,7 +69,8 @@ namespace GCAnalyzer.Tests
         public void Calibration_written_by_ECCWrite_is_read_back_by_SetECCVocEntiy()
         {
             string dir = Folders();
-            File.WriteAllText(Path.Combine(dir, "Calibrationdel.std"), "");
+            string file = Path.Combine(dir, "other.std");
+            File.WriteAllText(file, "");
             TestData.Compounds();
             VOCEntity ch4 = GlobalJALVEDOR.vocparamlist[0];
             ch4.CountType = 1;
@@ -82,11 +83,11 @@ namespace GCAnalyzer.Tests
             ch4.AdjustPoint.Add(level);
             GlobalJALVEDOR.adjustasEx.Clear();
             GlobalJALVEDOR.adjustasEx.Add(new AdjustASEx { name = "CH4", Iszero = true, zero = 1.5, IsFull = false, Full = 2.5, IsMinArea = true, MinArea = 3.5, IsMinPeakH = true, MinPeakH = 4.5 });
-            VOCEntityConfig.Instance.ECCWrite();
+            VOCEntityConfig.Instance.ECCWrite(file);
 
             TestData.Compounds();
             GlobalJALVEDOR.adjustasEx.Clear();
-            VOCEntityConfig.Instance.SetECCVocEntiy("");
+            VOCEntityConfig.Instance.SetECCVocEntiy(file);
 
             ch4 = GlobalJALVEDOR.vocparamlist[0];
             Assert.Equal(1, ch4.CountType);
@@ -134,6 +135,8 @@ namespace GCAnalyzer.Tests
             Assert.Equal(1.1, two.BValue);
             Assert.Equal(-0.2, two.CValue);
             Assert.Equal(3, GlobalJALVEDOR.Index);
+            SharedSpace.AdjustCoef coef = Assert.Single(SharedSpace.Data.listCoef);
+            Assert.Equal(new[] { 1.1, -0.2 }, new[] { coef.Bvale, coef.Cvale });
         }
 
         [Fact]

@@ -31,11 +31,12 @@ namespace TelveZa
         {
           try
             {
-                // On failure readstr keeps its old value, which is null if no file was ever read.
+                // On failure readstr is cleared, so readData never returns an earlier file's lines.
                 readstr = File.ReadAllLines(this.filename);
             }
             catch (Exception ex)
             {
+                readstr = null;
                 MessageBox.Show(ex.Message);
             }
         }

@@ -47,15 +47,15 @@ namespace TelveZa
             // rectangle is dragged.
             this.SetStyle(ControlStyles.ResizeRedraw | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
             InitializeComponent();
+            // The lists are created here, not on Load, so AddItem, AddPoint and Clear work before
+            // the control is first shown.
+            Entitys = new List<VOCEntity>();
+            XYPoints = new List<DataTable>();
         }
 
         private void ChartTotal_Load(object sender, EventArgs e)
         {
             this.BackColor = Color.White;
-            // The lists are created here, not in the constructor, so AddItem, AddPoint and Clear
-            // before Load meet null lists.
-            Entitys = new List<VOCEntity>();
-            XYPoints = new List<DataTable>();
             label1.Text = "";
             YMajorCount = 5;
             YMinorCount = 5;
@@ -207,6 +207,8 @@ namespace TelveZa
             GAxisBottom = this.Size.Height - fTextHeight - fTextHeight - 20;
             if (!DrawCheck())//绘图检测
             {
+                pen.Dispose();
+                f.Dispose();
                 return;
             }
 
@@ -215,8 +217,7 @@ namespace TelveZa
             double dYValue = YMin;
             float fYMinSpace = (GAxisBottom - GAxisTop - 0.5f) / (YMajorCount * YMinorCount);
             int iMallor = 0;
-            // Every fifth minor tick carries a label because iMallor resets at 5, so labels fall
-            // on major ticks only when YMinorCount is 5.
+            // Every YMinorCount-th minor tick is a major tick and carries a label.
             for (float i = GAxisBottom; i >= GAxisTop; i -= fYMinSpace)
             {
                 if (iMallor == 0)
@@ -237,7 +238,7 @@ namespace TelveZa
                     g.DrawLine(Pens.Black, GAxisRight - 2, i, GAxisRight, i);
                 }
                 iMallor++;
-                if (iMallor == 5)
+                if (iMallor == YMinorCount)
                 {
                     iMallor = 0;
                 }
@@ -278,7 +279,7 @@ namespace TelveZa
                 }
 
                 iMallor++;
-                if (iMallor == 5)
+                if (iMallor == XMinorCount)
                 {
                     iMallor = 0;
                 }
@@ -298,6 +299,7 @@ namespace TelveZa
             }
 
             pen.Dispose();
+            f.Dispose();
         }
 
         private void DrawLine(Graphics g)
@@ -353,6 +355,7 @@ namespace TelveZa
                         last[1] = fy;
                     }
                     pen.Dispose();
+                    brush.Dispose();
                 }
             }
             catch (Exception ex)
@@ -405,10 +408,13 @@ namespace TelveZa
                Pen pen1 = new Pen(Color.Black, 0.5f);
                pen1.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                Font f = new Font("宋体", 10);
-               // Legend names are stacked 10 pixels apart from the top-left of the plot area, in
-               // XYPoints order.
-               g.DrawString(vocE.Name, f, brush, GAxisLeft, (float)GAxisTop + i * 10 + 3);
-
+               // Legend names are stacked one font height apart from the top-left of the plot
+               // area, in XYPoints order.
+               g.DrawString(vocE.Name, f, brush, GAxisLeft, (float)GAxisTop + i * f.Height + 3);
+               pen.Dispose();
+               brush.Dispose();
+               pen1.Dispose();
+               f.Dispose();
            }
 
         }
@@ -550,9 +556,13 @@ namespace TelveZa
                 // and max give an infinite or NaN scale.
                 XK = (GAxisRight - GAxisLeft) / (XMax - XMin);
                 YK = (GAxisTop - GAxisBottom) / (float)(YMax - YMin);
-                DrawLine(e.Graphics);
-                DrawPeakMark(e.Graphics);
-                DrawOther(e.Graphics);
+                // Points may be added from another thread, so the tables are drawn under the lock.
+                lock (lockXYPoints)
+                {
+                    DrawLine(e.Graphics);
+                    DrawPeakMark(e.Graphics);
+                    DrawOther(e.Graphics);
+                }
             }
             catch
             { }

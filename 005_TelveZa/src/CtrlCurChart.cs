@@ -255,9 +255,8 @@ namespace TelveZa
         {
             try
             {
-                // The refresh timer is paused while painting and restarted after all drawing
-                // succeeds. If any step throws, the catch skips timer.Start(), so periodic
-                // repainting stops until the timer is started again.
+                // The refresh timer is paused while painting and restarted after drawing, also
+                // when a step throws.
                 timer.Stop();
                 RefreshAxis();
                 DrawBorder(e.Graphics);
@@ -280,78 +279,88 @@ namespace TelveZa
                 {
                     YK = 0;
                 }
-                //数据点压缩显示
-                if (XYPointZoom == null)
-                    XYPointZoom = new List<double[]>();
-                else
-                    XYPointZoom.Clear();
-                //显示比例大于1:2时,压缩数据
-                if (((float)XYPoints.Count / (GAxisRight - GAxisLeft)) > (float)(2)
-                    && XK < (GAxisRight - GAxisLeft)
-                    && XK > 0)
+                // Points may be added from another thread, so they are compressed and drawn under
+                // the lock.
+                lock (lockXYPoints)
                 {
-                    List<double[]> points = new List<double[]>();
-                    double[] p = new double[] { 0, 0 };
-                    for (int i = 0; i < XYPoints.Count; i++)
+                    //数据点压缩显示
+                    if (XYPointZoom == null)
+                        XYPointZoom = new List<double[]>();
+                    else
+                        XYPointZoom.Clear();
+                    //显示比例大于1:2时,压缩数据
+                    if (((float)XYPoints.Count / (GAxisRight - GAxisLeft)) > (float)(2)
+                        && XK < (GAxisRight - GAxisLeft)
+                        && XK > 0)
                     {
-                        if (i == 0)
+                        List<double[]> points = new List<double[]>();
+                        double[] p = new double[] { 0, 0 };
+                        for (int i = 0; i < XYPoints.Count; i++)
                         {
-                            p[0] = XYPoints[0][0];
-                            p[1] = XYPoints[0][1];
-                        }
-                        else
-                        {
-                            // A sample whose y differs from the previous sample's y by more than
-                            // 0.005 is kept as is. Runs of near-flat samples are buffered, and the
-                            // buffer is flushed once it holds 16 points. Peaks keep their shape
-                            // while flat baseline collapses to averages.
-                            if ((Math.Abs(p[1] - XYPoints[i][1]) > 0.005) || points.Count > 15)
+                            if (i == 0)
                             {
-                                // A buffered flat run is replaced by one point at the mean x and
-                                // mean y of its samples. The pending run is written before the
-                                // current sample so the output stays in x order.
-                                if (points.Count > 0)
-                                {
-                                    double x = 0;
-                                    double y = 0;
-                                    for (int j = 0; j < points.Count; j++)
-                                    {
-                                        x += points[j][0];
-                                        y += points[j][1];
-                                    }
-                                    x /= points.Count;
-                                    y /= points.Count;
-                                    XYPointZoom.Add(new double[] { x, y });
-                                    points.Clear();
-                                }
-                                // This runs under the same condition as the flush. A point that
-                                // triggers a flush is itself always kept unaveraged, even if it
-                                // was the 17th flat sample.
-                                XYPointZoom.Add(new double[] { XYPoints[i][0], XYPoints[i][1] });
+                                p[0] = XYPoints[0][0];
+                                p[1] = XYPoints[0][1];
+                                XYPointZoom.Add(new double[] { p[0], p[1] });
                             }
                             else
                             {
-                                points.Add(new double[] { XYPoints[i][0], XYPoints[i][1] });
+                                // A sample whose y differs from the previous sample's y by more
+                                // than 0.005 is kept as is. Runs of near-flat samples are buffered,
+                                // and the buffer is flushed once it holds 16 points or the last
+                                // sample is reached. Peaks keep their shape while flat baseline
+                                // collapses to averages; the first and last samples are always
+                                // kept.
+                                if ((Math.Abs(p[1] - XYPoints[i][1]) > 0.005) || points.Count > 15 || i == XYPoints.Count - 1)
+                                {
+                                    // A buffered flat run is replaced by one point at the mean x
+                                    // and mean y of its samples. The pending run is written before
+                                    // the current sample so the output stays in x order.
+                                    if (points.Count > 0)
+                                    {
+                                        double x = 0;
+                                        double y = 0;
+                                        for (int j = 0; j < points.Count; j++)
+                                        {
+                                            x += points[j][0];
+                                            y += points[j][1];
+                                        }
+                                        x /= points.Count;
+                                        y /= points.Count;
+                                        XYPointZoom.Add(new double[] { x, y });
+                                        points.Clear();
+                                    }
+                                    // This runs under the same condition as the flush. A point that
+                                    // triggers a flush is itself always kept unaveraged, even if it
+                                    // was the 17th flat sample.
+                                    XYPointZoom.Add(new double[] { XYPoints[i][0], XYPoints[i][1] });
+                                }
+                                else
+                                {
+                                    points.Add(new double[] { XYPoints[i][0], XYPoints[i][1] });
+                                }
+                                // p tracks the previous raw sample, not the last emitted one. The
+                                // 0.005 test therefore compares neighbouring samples, and a slow
+                                // drift never triggers on its own.
+                                p[0] = XYPoints[i][0];
+                                p[1] = XYPoints[i][1];
                             }
-                            // p tracks the previous raw sample, not the last emitted one. The
-                            // 0.005 test therefore compares neighbouring samples, and a slow drift
-                            // never triggers on its own.
-                            p[0] = XYPoints[i][0];
-                            p[1] = XYPoints[i][1];
                         }
                     }
+                    // Order matters here. The peak fills are painted first so the signal line draws
+                    // over them. Labels and the zoom rectangle come last so nothing covers them.
+                    DrawArea(e.Graphics);
+                    PenLine.Color = LineColor;
+                    DrawLines(e.Graphics);
+                    DrawPeakMark(e.Graphics);
+                    DrawOther(e.Graphics);
                 }
-                // Order matters here. The peak fills are painted first so the signal line draws
-                // over them. Labels and the zoom rectangle come last so nothing covers them.
-                DrawArea(e.Graphics);
-                DrawLines(e.Graphics);
-                DrawPeakMark(e.Graphics);
-                DrawOther(e.Graphics);
                 timer.Start();
             }
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.WriteLine(ex);
+                timer.Start();
             }
         }
         private void RentaVo_Load(object sender, EventArgs e)
@@ -362,8 +371,7 @@ namespace TelveZa
             // Clear called before the control loads will hit a null list.
             XYPoints = new List<double[]>();
             Entitys = new List<VOCEntity>();
-            // The pen takes LineColor as it is at this point. Later changes to LineColor do not
-            // reach the pen.
+            // The pen starts from LineColor; each paint gives it the current LineColor.
             LineColor = Color.Red;
             PenLine = new Pen(LineColor, 1);
             PenLine.StartCap = System.Drawing.Drawing2D.LineCap.Round;
@@ -1039,9 +1047,8 @@ namespace TelveZa
                 for (int i = 0; i < Entitys.Count; i++)
                 {
                     VOCEntity vd = Entitys[i];
-                    // The label colour is built with R and B swapped relative to the area fill in
-                    // DrawArea, so label and fill colours differ unless ColorR equals ColorB.
-                    Color cl = Color.FromArgb(vd.ColorB, vd.ColorG, vd.ColorR);
+                    // The label takes the same colour as the area fill in DrawArea.
+                    Color cl = Color.FromArgb(vd.ColorR, vd.ColorG, vd.ColorB);
                     Pen pen = new Pen(cl);
                     // The first three entities get fixed label heights at 2/5, 4/5 and 3/5 of the
                     // plot height so neighbouring labels do not overlap. Any later entity reuses
@@ -1260,9 +1267,12 @@ namespace TelveZa
         private void RentaVo_MouseUp(object sender, MouseEventArgs e)
         {
             // If any coordinate is still at the "unset" value of 0, no drag took place, for
-            // example on a plain click. The release is ignored and the drag state is not reset.
+            // example on a plain click. The release only ends the drag state.
             if (MouseStart.X == 0 || MouseStart.Y == 0 || MouseEnd.X == 0 || MouseEnd.Y == 0)
+            {
+                drawkine = false;
                 return;
+            }
             if (drawkine && zoom)
             {
                 drawkine = false;

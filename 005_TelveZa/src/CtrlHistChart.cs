@@ -63,6 +63,7 @@ namespace TelveZa
                 // any Get* mapping call. DrawArea, DrawLine and DrawPeakMark all depend on them.
                 this.YK = (GAxisTop - GAxisBottom) / (float)(YMax - YMin);
                 DrawArea(e.Graphics);
+                PenLine.Color = LineColor;
                 DrawLine(e.Graphics);
                 DrawPeakMark(e.Graphics);
                 DrawOther(e.Graphics);
@@ -95,8 +96,7 @@ namespace TelveZa
             XMajorCount = 5;
             XMinorCount = 5;
             LineColor = Color.Red;
-            // PenLine is built from LineColor once here, so changing LineColor later does not
-            // alter the trace colour.
+            // PenLine is built from LineColor here; each paint gives it the current LineColor.
             PenLine = new Pen(LineColor, 1f);
             XTitle = "时间轴";
             YTitle = "信号强度";
@@ -488,8 +488,8 @@ namespace TelveZa
             for (int i = 0; i < Entitys.Count; i++)
             {
                 VOCEntity entity = Entitys[i];
-                // Unlike DrawArea, the red and blue components are passed in swapped order here.
-                Color c = Color.FromArgb(entity.ColorB, entity.ColorG, entity.ColorR);
+                // The marker and labels take the same colour as the area in DrawArea.
+                Color c = Color.FromArgb(entity.ColorR, entity.ColorG, entity.ColorB);
                 Pen p = new Pen(c);
                 // The first three peaks get fixed label heights at 2/5, 4/5 and 3/5 of the plot
                 // height. Later peaks reuse the last height used.
@@ -639,9 +639,9 @@ namespace TelveZa
                 double realymin = GetRealY(ymin);
                 double realxmin = GetRealX(xmin);
                 double realxmax = GetRealX(xmax);
-                // A drag narrower than 0.01 X units is ignored. This also drops plain clicks that
-                // would otherwise zoom to an empty range.
-                if (realxmax - realxmin < 0.01)
+                // A drag narrower than 0.01 X units, or flatter than 0.01 Y units, is ignored. This
+                // also drops plain clicks that would otherwise zoom to an empty range.
+                if (realxmax - realxmin < 0.01 || realymax - realymin < 0.01)
                 {
                     return;
                 }

@@ -30,6 +30,10 @@ namespace TelveZa
         /// </summary>
         public List<DataTable> XYPoints { get; private set; }
         /// <summary>
+        /// 显示曲线对应的物质，由后台线程建好，结束时交给图表
+        /// </summary>
+        private List<VOCEntity> Items;
+        /// <summary>
         /// 显示曲线对应的最大最小的值
         /// </summary>
         private double YMin = 0, YMax = 0;
@@ -81,6 +85,7 @@ namespace TelveZa
             else if (e.Error != null)
             {
                 // On a failed query the chart is not cleared, so the last good plot stays visible.
+                System.Diagnostics.Trace.WriteLine(e.Error);
                 return;
             }
             else
@@ -88,6 +93,8 @@ namespace TelveZa
                 // Axes are set before the points are added so the new curves are scaled to the
                 // freshly computed range.
                 SetXYAxis(); //设置坐标范围
+                chartTotal1.ClearVOCItem();
+                Items.ForEach(chartTotal1.AddItem);
                 chartTotal1.Clear();
                 chartTotal1.AddPoint(XYPoints);
                 chartTotal1.Refresh();
@@ -107,8 +114,8 @@ namespace TelveZa
             SQLiteOperate.VOCSqlite SQLdata = new SQLiteOperate.VOCSqlite(GlobalJALVEDOR.DataBasePath);
             SQLdata.open();     //打开数据库文件   
             // The item list is rebuilt on each query so the legend and colours follow the current
-            // vocparamlist order.
-            chartTotal1.ClearVOCItem();
+            // vocparamlist order; the chart takes it on the UI thread when the query ends.
+            Items = new List<VOCEntity>();
             double value;
             foreach (VOCEntity p in GlobalJALVEDOR.vocparamlist) //将需要趋势显示的对象放入图表中
             {
@@ -117,7 +124,7 @@ namespace TelveZa
                 ventity.ColorG = p.ColorG;
                 ventity.ColorB = p.ColorB;
                 ventity.Name = p.Name;
-                chartTotal1.AddItem(ventity);
+                Items.Add(ventity);
 
                 // Every substance reuses the same open connection; ReturnData is overwritten by
                 // each select call.
@@ -128,9 +135,8 @@ namespace TelveZa
                 dt.Columns.Add("column1", System.Type.GetType("System.Int64"));
                 dt.Columns.Add("column2", System.Type.GetType("System.Double"));
 
-                // A null result ends the whole run, so substances after this one get no table and
-                // XYPoints ends up shorter than the item list.
-                if (SQLdata.ReturnData == null) return;
+                // A substance with no result set gets no table; the others are still queried.
+                if (SQLdata.ReturnData == null) continue;
 
                 for (int i = 0; i < SQLdata.ReturnData.Count; i++)
                 {

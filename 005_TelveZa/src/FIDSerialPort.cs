@@ -21,7 +21,7 @@ namespace TelveZa
         /// <summary>
         /// 各组成分采样点队列
         /// </summary>
-        private Queue<double[]> queuepoint;
+        private Queue<double[]> queuepoint = new Queue<double[]>();
 
         private string FileName;
         /// <summary>
@@ -389,6 +389,12 @@ namespace TelveZa
                 {
                     Port.Close();
                 }
+                // The poll thread of an earlier Start sees the closed port and ends before the
+                // port is opened again, so only one thread polls.
+                if (pollThread != null)
+                {
+                    pollThread.Join();
+                }
             }
             catch (Exception ex)
             {
@@ -416,7 +422,13 @@ namespace TelveZa
             PointFileName = string.Empty;
             thr = new Thread(SendAndRecv);
             thr.Start();
+            pollThread = thr;
         }
+
+        /// <summary>
+        /// The thread the last Start began polling on.
+        /// </summary>
+        private Thread pollThread;
 
         public void Stop()
         {
@@ -786,15 +798,21 @@ namespace TelveZa
         }
         DateTime? dtstart = null;
         /// <summary>
+        /// How long DataDeal waits for a whole reply frame.
+        /// </summary>
+        private const int ReplyTimeout = 2000;
+        /// <summary>
         /// Reads one reply frame into buff and parses it. It returns only when the buffer starts
-        /// with 7D 7B and ends with 7D 7D, when the port closes, or when the 1024-byte buffer
-        /// fills. Bytes are appended from offset 0 on each call. Bytes left over after a frame are
-        /// not kept, so two replies that arrive together are parsed as one buffer.
+        /// with 7D 7B and ends with 7D 7D, when the port closes, when the 1024-byte buffer fills,
+        /// or, unparsed, when no whole frame has come within ReplyTimeout ms. Bytes are appended
+        /// from offset 0 on each call. Bytes left over after a frame are not kept, so two replies
+        /// that arrive together are parsed as one buffer.
         /// </summary>
         public void DataDeal()
         {
             int bytes = 0;
             int i = 0;
+            DateTime until = DateTime.Now.AddMilliseconds(ReplyTimeout);
 
             try
             {
@@ -802,6 +820,11 @@ namespace TelveZa
                 {
                     if (Port.IsOpen == false) //假如串口关闭，协议解析线程也即将关闭
                     {
+                        return;
+                    }
+                    if (DateTime.Now > until)
+                    {
+                        AddLogError("采样机应答超时");
                         return;
                     }
                     while (Port.BytesToRead > 0)
@@ -983,12 +1006,13 @@ namespace TelveZa
             // as they are.
             if (File.Exists(FileName))
             {
+                XmlReader reader = null;
                 try
                 {
                     XmlDocument doc = new XmlDocument();  //创建doc实例
                     XmlReaderSettings settings = new XmlReaderSettings();
                     settings.IgnoreComments = true;        //忽略文档里面的注释
-                    XmlReader reader = XmlReader.Create(FileName, settings);
+                    reader = XmlReader.Create(FileName, settings);
                     doc.Load(reader);         //加载Xml文档
 
                     // Any missing element makes SelectSingleNode return null. The exception that
@@ -1028,6 +1052,10 @@ namespace TelveZa
                 catch (Exception ex)
                 {
                     Trace.WriteLine(ex);
+                    // An exception skips the Close above, for example a port name set while the
+                    // port is open, so the reader is closed here.
+                    if (reader != null)
+                        reader.Close();
                 }
 
             }

@@ -33,7 +33,9 @@ namespace TelveZa
             List<AdjustPointEx> entityList = new List<AdjustPointEx>();
             RawData rawdata  =  RawDataOperate.read( file);
            List<VOCEntity> load_voc = new List<VOCEntity>();
-           load_voc = rawdata.vocentity;
+           // A file with no valid data gives no peaks, so every compound keeps its defaults.
+           if (rawdata != null)
+               load_voc = rawdata.vocentity;
         
             // A compound missing from the file keeps the default peak values but still gets an
             // entry, so the list length always equals vocparamlist.Count.
@@ -715,8 +717,10 @@ namespace TelveZa
             {
                 int row = e.RowIndex;
                 int column = e.ColumnIndex;
-                // THC rows are skipped, so its computed sum is never clamped or truncated here.
+                // Only concentrations are checked here; the unit and factor columns keep what is
+                // typed. THC rows are skipped, so its computed sum is never clamped or truncated.
                 if (dataGridView1.Rows[row].Cells[column].Value != null
+                    && column == dataGridView1.Columns["Column2"].Index
                     && dataGridView1.Rows[row].Cells[dataGridView1.Columns["Column1"].Index].Value.ToString() != "THC")
                 {
                     double value;

@@ -249,8 +249,9 @@ namespace TelveZa
         {
             try
             {
+                // An empty name reads the calibration file under FolderConfHist.
                 JALVEDORIni _ini = new JALVEDORIni();
-                _ini.Init(GlobalJALVEDOR.FolderConfHist + @"\" + "Calibrationdel.std", "");
+                _ini.Init(string.IsNullOrEmpty(filename) ? GlobalJALVEDOR.FolderConfHist + @"\" + "Calibrationdel.std" : filename, "");
                 int count = int.Parse(_ini.ReadValue("SYSINFO", "ECOUNT"));
                 for (int i = 0; i < count; i++)
                 {
@@ -434,6 +435,12 @@ namespace TelveZa
                 JALVEDORIni _ini = new JALVEDORIni();
                 _ini.Init(GlobalJALVEDOR.FolderConfHist + @"\" + "Calibrationdel.std", "");
                 int count = int.Parse(_ini.ReadValue("SYSINFO", "ECOUNT"));
+                // The arrays grow to hold one entry per row of a longer file.
+                if (count > xs_B.Length)
+                {
+                    Array.Resize(ref xs_B, count);
+                    Array.Resize(ref xs_C, count);
+                }
                 for (int i = 0; i < count; i++)
                 {
                     string strsec = string.Format("ENTITY{0}", i);
@@ -445,8 +452,7 @@ namespace TelveZa
                     if (pos >= 0)
                     {                       
                         // xs_B and xs_C are indexed by the row number in the file, not by the
-                        // matched compound position, and hold only 10 entries, so an eleventh row
-                        // throws and ends the loop through the catch.
+                        // matched compound position.
                         xs_B[i]= (float)Convert.ToDouble(strEs[4]);
                         xs_C[i] = (float)Convert.ToDouble(strEs[5]);
                         
@@ -462,19 +468,21 @@ namespace TelveZa
         }
 
        /// <summary>
-       /// Filled only by getshangxishu, one B and one C coefficient per calibration file row.
+       /// Filled only by getshangxishu, one B and one C coefficient per calibration file row; 10
+       /// entries until a longer file is read.
        /// </summary>
        public float [] xs_B = new float[10];
        public float [] xs_C = new float[10];
 
        public void ECCWrite(string filename)
         {
-
+            // An empty name writes the calibration file under FolderConfHist.
+            string std = string.IsNullOrEmpty(filename) ? GlobalJALVEDOR.FolderConfHist + @"\" + "Calibrationdel.std" : filename;
             // The old calibration file is backed up with a timestamp before being rewritten; a
             // second save in the same second throws.
-            File.Copy(GlobalJALVEDOR.FolderConfHist + @"\" + "Calibrationdel.std", GlobalJALVEDOR.SysConfPath + string.Format(@"\Calibrationdel_{0}.std", DateTime.Now.ToString("yyyyMMddHHmmss")));
+            File.Copy(std, GlobalJALVEDOR.SysConfPath + string.Format(@"\Calibrationdel_{0}.std", DateTime.Now.ToString("yyyyMMddHHmmss")));
             JALVEDORIni _ini = new JALVEDORIni();
-            _ini.Init(GlobalJALVEDOR.FolderConfHist + @"\" + "Calibrationdel.std", "");
+            _ini.Init(std, "");
             _ini.SetValue("SYSINFO", "ECOUNT", GlobalJALVEDOR.vocparamlist.Count);
 
             for (int i = 0; i < GlobalJALVEDOR.vocparamlist.Count; i++)
@@ -722,12 +730,17 @@ namespace TelveZa
                     AutoAdjustTwo adjTwo = new AutoAdjustTwo();
                     // A file line has the name, B, C and a fourth value; that fourth value
                     // overwrites GlobalJALVEDOR.Index for every line, so the last line wins.
-                    // SharedSpace.listCoef stays empty on this path.
+                    // SharedSpace.listCoef gets the same B and C.
                     adjTwo.name = strEs[0];
                     adjTwo.BValue = Convert.ToDouble(strEs[1]);
                     adjTwo.CValue = Convert.ToDouble(strEs[2]);
                     GlobalJALVEDOR.Index = Convert.ToInt32(strEs[3]);
                     GlobalJALVEDOR.adjustTwo.Add(adjTwo);
+                    SharedSpace.AdjustCoef ad = new SharedSpace.AdjustCoef();
+                    ad.name = adjTwo.name;
+                    ad.Bvale = adjTwo.BValue;
+                    ad.Cvale = adjTwo.CValue;
+                    SharedSpace.Data.listCoef.Add(ad);
                    
                 }
                 

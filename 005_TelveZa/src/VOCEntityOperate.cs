@@ -212,7 +212,9 @@ namespace TelveZa
                 tval = Utility.Calculation(tCps[0].IExpression, tval);
             }
 
-            List<CompoundExpression> tCps2 = GlobalJALVEDOR.cpdExpressions.Where(n => n.Name == name && n.IUnit == n.OUnit).ToList();
+            // The output expression converts to the output unit, so it applies where that differs
+            // from the input unit.
+            List<CompoundExpression> tCps2 = GlobalJALVEDOR.cpdExpressions.Where(n => n.Name == name && n.IUnit != n.OUnit).ToList();
             int ti = -1;
             if (tCps2 != null && tCps2.Count > 0)
             {
