@@ -221,9 +221,17 @@ namespace SpaceM
             List<SpaceInfo> listith = new List<SpaceInfo>();
             try
             {
-                // Only two year folders ("yyyy年") under the root are scanned. If the cutoff month
-                // falls in the current year, only that year is read. Otherwise the cutoff year and
-                // the current year are read, and any years in between are skipped.
+                // Year folders ("yyyy年") earlier than the cutoff year hold only expired
+                // recordings, so their day folders are all listed.
+                string cutoffyear = string.Format("{0:yyyy}", DateTime.Now.AddMonths(-month)) + "年";
+                foreach (var y in GetDirectory(path))
+                {
+                    if (string.CompareOrdinal(Path.GetFileName(y), cutoffyear) < 0)
+                        foreach (var v in GetDirectory(y))
+                            listith.AddRange(GetDirectorytime(v));
+                }
+                // Then the cutoff year's folder is read, and the current year's too when the
+                // cutoff falls in an earlier year.
                 if (DateTime.Now.AddMonths(-month).ToString("yyyy") == DateTime.Now.ToString("yyyy"))
                 {
                     // path is joined with no separator added, so stringfile must end with a
