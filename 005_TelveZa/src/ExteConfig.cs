@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using System.IO;
+using System.Windows.Forms;
 
 namespace TelveZa
 {
@@ -164,11 +165,13 @@ namespace TelveZa
             }
             catch (Exception e)
             {
-                // Errors are only traced, so a broken file leaves a mix of loaded and default
-                // values with no sign to the user. The reader is closed here after an exception.
+                // A broken file leaves a mix of loaded and default values, so the user is told.
+                // The reader is closed here after an exception.
                 System.Diagnostics.Trace.Write(e);
                 if (reader != null)
                     reader.Close();
+                if (GlobalJALVEDOR.PcVersion != (int)GlobalJALVEDOR.Version.WindowsCE)
+                    MessageBox.Show("读取外部配置失败");
             }
         }
         /// <summary>
@@ -280,13 +283,15 @@ namespace TelveZa
                     AutoM.InnerText = save.biaozhun.ToString();
                     root.AppendChild(AutoM);
                 }
-                // doc.Save overwrites the existing file; any failure is only traced, leaving the
-                // old file in place or a partly written one.
+                // doc.Save overwrites the existing file; a failure leaves the old file in place or
+                // a partly written one, and the user is told.
                 doc.Save(fileName);
             }
             catch (Exception e)
             {
                 System.Diagnostics.Trace.Write(e);
+                if (GlobalJALVEDOR.PcVersion != (int)GlobalJALVEDOR.Version.WindowsCE)
+                    MessageBox.Show("保存外部配置失败");
             }
         }
     }

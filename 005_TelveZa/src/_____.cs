@@ -255,7 +255,7 @@ namespace TelveZa
         /// <summary>
         /// 全局分段标定情况
         /// </summary>
-        public void GlobalSection()
+        public bool GlobalSection()
         {
            
             try
@@ -263,7 +263,7 @@ namespace TelveZa
 
                 // Each compound in the global parameter list is handled on its own. An exception
                 // stops the whole pass, and segments already added to GlobalJALVEDOR.adjustsplist stay
-                // there.
+                // there, and false is returned.
                 for (int i = 0; i < GlobalJALVEDOR.vocparamlist.Count; i++)
                 {
                     VOCEntity vocen = GlobalJALVEDOR.vocparamlist[i];
@@ -352,10 +352,12 @@ namespace TelveZa
 
                
                 
+                return true;
             }
             catch (Exception ex)
             {
                 Trace.WriteLine(ex);
+                return false;
             }
         }
         #endregion
