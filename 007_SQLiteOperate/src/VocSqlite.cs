@@ -120,7 +120,10 @@ namespace SQLiteOperate
             }
         }
 
-        public void InsertTran(List<TranType> data)
+        /// <summary>
+        /// Stores the batch in one transaction; returns the rows stored, 0 when the batch is lost.
+        /// </summary>
+        public int InsertTran(List<TranType> data)
         {
             SQLiteTransaction sqlTran = null;
             try
@@ -147,13 +150,16 @@ namespace SQLiteOperate
                         cmd.ExecuteNonQuery();
                     }
                     sqlTran.Commit();
+                    return data.Count;
                 }
+                return 0;
             }
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.WriteLine(ex);
                 if (sqlTran != null)
                     sqlTran.Rollback();
+                return 0;
             }
         }
 
