@@ -170,16 +170,19 @@ namespace GCAnalyzer.Tests
             Process socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=/tmp/gctest-com1 pty,raw,echo=0,link=/tmp/gctest-com2") { UseShellExecute = false });
             TextWriter console = Console.Out;
             var output = new StringWriter();
+            // The slave's callback writes from its own thread: reads take the writer's lock.
+            TextWriter sync = TextWriter.Synchronized(output);
+            Func<string> text = () => { lock (sync) return output.ToString(); };
             try
             {
                 for (int i = 0; i < 50 && !File.Exists("/tmp/gctest-com2"); i++) Thread.Sleep(100);
                 var slave = new RTUSlave(2, 9600);
                 slave.CModbusSlave485Init(0, 100, 0, 100);
                 Assert.Equal(0, master.ModbusOpen());
-                Console.SetOut(output);
+                Console.SetOut(sync);
                 Assert.Equal(1, master.WriteHoldingReg(1, 5, 777));
-                for (int i = 0; i < 20 && !output.ToString().Contains("value:777"); i++) Thread.Sleep(100);
-                Assert.Contains("adder:4 value:777", output.ToString());
+                for (int i = 0; i < 20 && !text().Contains("value:777"); i++) Thread.Sleep(100);
+                Assert.Contains("adder:4 value:777", text());
 
                 // A closed slave gives the port up to the next one.
                 slave.CModbusSlave485Close();
@@ -187,10 +190,10 @@ namespace GCAnalyzer.Tests
                 var next = new RTUSlave(2, 9600);
                 next.CModbusSlave485Init(0, 100, 0, 100);
                 Assert.Equal(1, master.WriteHoldingReg(1, 6, 778));
-                for (int i = 0; i < 20 && !output.ToString().Contains("value:778"); i++) Thread.Sleep(100);
+                for (int i = 0; i < 20 && !text().Contains("value:778"); i++) Thread.Sleep(100);
                 master.ModbusClose();
                 next.CModbusSlave485Close();
-                Assert.Contains("adder:5 value:778", output.ToString());
+                Assert.Contains("adder:5 value:778", text());
             }
             finally
             {
