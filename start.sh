@@ -13,4 +13,4 @@ for i in $(seq 50); do [ -e /tmp/gcfid-device ] && break; sleep 0.1; done
 stubs/fidsim /tmp/gcfid-device "${1:-1}" &
 fid_pid=$!
 trap 'kill $fid_pid $socat_pid 2>/dev/null' EXIT
-cd 005_TelveZa/bin/Debug/net48 && MONO_IOMAP=all LD_PRELOAD="$top/stubs/libptyioctl.so" mono TelveZa.exe
+cd TelveZa/bin/Debug/net48 && MONO_IOMAP=all LD_PRELOAD="$top/stubs/libptyioctl.so" mono TelveZa.exe
