@@ -11,17 +11,17 @@ namespace ModbusLib
         /// <summary>
         /// Covers bytes 0 to length-1; the low byte of the result goes first on the wire.
         /// </summary>
-        public static UInt32 CRC16_modbus(byte[] datat,int length)
+        public static UInt32 CRC16_modbus(byte[] data,int length)
         {
             UInt32 reg_crc = 0xffff;
 
             for (int i = 0; i < length; i++)
             {
-                reg_crc = (UInt32)(reg_crc ^ datat[i]);
+                reg_crc ^= data[i];
                 for (int j = 0; j < 8; j++)
                 {
                     if ((reg_crc & 0x01) == 1)
-                        reg_crc = (uint)(reg_crc >> 1 ^ 0xA001);
+                        reg_crc = reg_crc >> 1 ^ 0xA001;
                     else
                         reg_crc >>= 1;
                 }
@@ -33,17 +33,17 @@ namespace ModbusLib
         /// Unlike CRC16_modbus, length here is an end index, not a count: bytes s to length-1 are
         /// covered.
         /// </summary>
-        public static UInt32 CRC16(byte[] datat, int s,int length)
+        public static UInt32 CRC16(byte[] data, int s,int length)
         {
             UInt32 reg_crc = 0xFFFF;
 
             for (int i = s; i < length; i++)
             {
-                reg_crc = (UInt32)(reg_crc ^ datat[i]);
+                reg_crc ^= data[i];
                 for (int j = 0; j < 8; j++)
                 {
                     if ((reg_crc & 0x01) == 1)
-                        reg_crc = (uint)(reg_crc >> 1 ^ 0xA001);
+                        reg_crc = reg_crc >> 1 ^ 0xA001;
                     else
                         reg_crc >>= 1;
                 }
@@ -63,14 +63,14 @@ namespace ModbusLib
         /// Accepts only an 8-byte request whose last two bytes, read little-endian, match the CRC
         /// of the first six; any other length is rejected.
         /// </summary>
-        public static bool CRC16_modbusReq(byte[] datat)
+        public static bool CRC16_modbusReq(byte[] data)
         {
             bool rtb = false;
-            if (datat.Length==8)
+            if (data.Length==8)
             {
-                UInt32 tcrc = BitConverter.ToUInt16(datat, 6);
-                byte[] newb = new byte[datat.Length - 2];
-                Buffer.BlockCopy(datat, 0, newb, 0, newb.Length);
+                UInt32 tcrc = BitConverter.ToUInt16(data, 6);
+                byte[] newb = new byte[data.Length - 2];
+                Buffer.BlockCopy(data, 0, newb, 0, newb.Length);
                 if (tcrc == CRC16_modbus(newb, newb.Length))
                     rtb = true;
             }

@@ -47,7 +47,7 @@ namespace ModbusLib
         {
             try
             {
-                modbus tcpreceive = new RtuProtocol();
+                modbus rtuProtocol = new RtuProtocol();
                 // Serial requests are answered from these fixed 4 bytes, that is 2 registers.
                 byte[] defdata = { 0x01, 0x00, 0xFF, 0xFF };
                 while (serialPort.IsOpen)
@@ -61,7 +61,7 @@ namespace ModbusLib
                     if (rd >= 8)
                     {
                       Buffer.BlockCopy(buff, 0, req, 0, req.Length);
-                        byte[] reqrev = tcpreceive.GetReceive(req, defdata);
+                        byte[] reqrev = rtuProtocol.GetReceive(req, defdata);
                         if (reqrev != null)
                             serialPort.Write(reqrev, 0, reqrev.Length);
                     }

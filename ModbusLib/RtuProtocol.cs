@@ -80,7 +80,7 @@ namespace ModbusLib
                 return rec;
             }
         }
-        //special code retuen
+        //exception reply
         private void Error(byte add,byte req,byte err,ref byte[] errbyte )
         {
             try
@@ -88,7 +88,7 @@ namespace ModbusLib
                 errbyte = new byte[5];
                 errbyte[0] = add;
                 errbyte[1] = (byte)(req + 0x80);
-                errbyte[2] = Convert.ToByte(err);
+                errbyte[2] = err;
                 byte[] crc = BitConverter.GetBytes(CRC.CRC16_modbus(errbyte, errbyte.Length - 2));
                 errbyte[3] = crc[0];
                 errbyte[4] = crc[1];

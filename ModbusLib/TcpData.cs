@@ -89,12 +89,12 @@ namespace ModbusLib
                 }
                 byte[] time = Encoding.ASCII.GetBytes(timestr);
                 // Concentrations are scaled by 1000 and sent as big-endian float32.
-                byte[] postppm1 = BitConverter.GetBytes((Ppm1 * 1000));
-                byte[] postppm2 = BitConverter.GetBytes((Ppm2 * 1000));
-                byte[] postppm3 = BitConverter.GetBytes((Ppm3 * 1000));
-                byte[] postppm4 = BitConverter.GetBytes((Ppm4 * 1000));
-                byte[] postppm5 = BitConverter.GetBytes((Ppm5 * 1000));
-                byte[] postppm6 = BitConverter.GetBytes((Ppm6 * 1000));
+                byte[] postppm1 = BitConverter.GetBytes(Ppm1 * 1000);
+                byte[] postppm2 = BitConverter.GetBytes(Ppm2 * 1000);
+                byte[] postppm3 = BitConverter.GetBytes(Ppm3 * 1000);
+                byte[] postppm4 = BitConverter.GetBytes(Ppm4 * 1000);
+                byte[] postppm5 = BitConverter.GetBytes(Ppm5 * 1000);
+                byte[] postppm6 = BitConverter.GetBytes(Ppm6 * 1000);
                 if (!IsBigEndian())
                 {
                     Array.Reverse(postppm1);
@@ -148,9 +148,9 @@ namespace ModbusLib
                     timestr = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 }
                 byte[] time = Encoding.ASCII.GetBytes(timestr);
-                byte[] postppm1 = BitConverter.GetBytes((Ppm1 * 1000));
-                byte[] postppm2 = BitConverter.GetBytes((Ppm2 * 1000));
-                byte[] postppm3 = BitConverter.GetBytes((Ppm3 * 1000));
+                byte[] postppm1 = BitConverter.GetBytes(Ppm1 * 1000);
+                byte[] postppm2 = BitConverter.GetBytes(Ppm2 * 1000);
+                byte[] postppm3 = BitConverter.GetBytes(Ppm3 * 1000);
                 if (!IsBigEndian())
                 {
                     Array.Reverse(postppm1);
@@ -290,8 +290,7 @@ namespace ModbusLib
         private bool IsBigEndian()
         {
             int i = 0x01AA;
-            bool _access = (i & 0xFF) == 0x01;
-            return _access;
+            return (i & 0xFF) == 0x01;
         }
     }
     

@@ -51,7 +51,7 @@ namespace ModbusLib
                                     rec[4] = bytelong[0];
                                     rec[5] = bytelong[1];
                                     rec[8] = (byte)(sNum * 2);
-                                    Buffer.BlockCopy(data, (saddr)*2, rec, 9, sNum * 2);
+                                    Buffer.BlockCopy(data, saddr * 2, rec, 9, sNum * 2);
                                 }
                             }
                             else
@@ -77,7 +77,7 @@ namespace ModbusLib
                 return rec;
             }
         }
-        //special code retuen
+        //exception reply
         private void Error(byte[] request, byte err, ref byte[] errbyte)
         {
             try
@@ -89,7 +89,7 @@ namespace ModbusLib
                 errbyte[4] = 0;
                 errbyte[5] = 3;
                 errbyte[7] = (byte)(request[7] + 0x80);
-                errbyte[8] = Convert.ToByte(err);
+                errbyte[8] = err;
      
             }
             catch (Exception ex)
