@@ -278,9 +278,8 @@ namespace LogOperate
             {
                 log = category + ":";
             }
-            if (o is Exception)
+            if (o is Exception ex)
             {
-                Exception ex = (Exception)o;
                 log = log + (ex.Message + Environment.NewLine);
 
                 log += ex.StackTrace;
