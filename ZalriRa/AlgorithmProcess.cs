@@ -177,22 +177,22 @@ namespace ZalriRa
                     {
                         ReComponent t = new ReComponent();
                         double slope = 0;
-                        double intercept = 0;
+                        double peakHeight = 0;
                         double area = 0;
                         double temp = 0;
 
                         // The slice excludes endcount, so minD2n is always below endcount -
                         // startcount.
-                        List<double[]> singal = dataD2.GetRange(data[i].startcount, data[i].endcount - data[i].startcount);
-                        double minD2 = singal.Min(s => s[1]);
-                        int minD2n = singal.FindIndex(s => s[1] == minD2);
+                        List<double[]> signal = dataD2.GetRange(data[i].startcount, data[i].endcount - data[i].startcount);
+                        double minD2 = signal.Min(s => s[1]);
+                        int minD2n = signal.FindIndex(s => s[1] == minD2);
                         t.name = null;
                         t.startP = data[i].startcount;
                         t.startTime = data[i].starttime;
                         t.endP = data[i].endcount;
                         t.endTime = data[i].endtime;
                         t.peakP = minD2n + data[i].startcount;
-                        t.Rtime = singal[minD2n][0];
+                        t.Rtime = signal[minD2n][0];
 
                         // Baseline slope between the peak's start and end samples; equal times
                         // would divide by zero and give an infinite or NaN height.
@@ -201,7 +201,7 @@ namespace ZalriRa
                         temp = slope * (dataA[t.peakP][0] - dataA[t.startP][0]) + dataA[t.startP][1];
                         // Peak height is the signal at the retention point minus the baseline
                         // value at that time.
-                        intercept = dataA[t.peakP][1] - temp;
+                        peakHeight = dataA[t.peakP][1] - temp;
 
                         for (int j = t.startP + 1; j < t.endP; j++)
                         {
@@ -211,7 +211,7 @@ namespace ZalriRa
                             // are multiplied by 60, so a step of 0.01 adds 0.6 times the height.
                             area += (dataA[j][0] - dataA[j - 1][0]) * 60 * temp;
                         }
-                        t.PeakH = intercept;
+                        t.PeakH = peakHeight;
                         t.area = area;
                         rcp.Add(t);
                     }

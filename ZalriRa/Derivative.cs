@@ -20,7 +20,7 @@ namespace ZalriRa
                 int n = GlobalComponent.deriv1;
                 for (int i = 0; i < data.Count; i++)
                 {
-                    if ((i + n) < (data.Count))
+                    if (i + n < data.Count)
                     {
                         // Rounded to two places, so small slopes become zero.
                         derivData.Add(new double[2] { data[i][0], Math.Round ((data[i + n][1] * data[i + n][0] - data[i][1]*data[i][0]) / (data[i + n][0] - data[i][0]), 2) });

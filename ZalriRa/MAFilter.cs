@@ -63,8 +63,7 @@ namespace ZalriRa
                     temp.Remove(temp.Max());
                     temp.Remove(temp.Min());
                 }
-                double result = temp.Average();
-                return result;
+                return temp.Average();
             }
             catch (Exception e)
             {

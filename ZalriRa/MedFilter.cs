@@ -48,7 +48,7 @@ namespace ZalriRa
                 {
                     // For an even count this averages the two middle values, e.g. {1,2,3,9} gives
                     // (2+3)/2 = 2.5.
-                    a = (value[value.Length / 2 - 1] + value[value.Length / 2 + 1 - 1]) / 2;
+                    a = (value[value.Length / 2 - 1] + value[value.Length / 2]) / 2;
                 }
                 return a;
             }

@@ -85,10 +85,10 @@ namespace ZalriRa
 
                             // Filters run over the whole data for each compound, so window edges
                             // get filtered values based on samples outside the window.
-                            List<double[]> fitler20 = maFilter20.returnFilter(data);
+                            List<double[]> filter20 = maFilter20.returnFilter(data);
                             List<double[]> filterA = maFilter.returnFilter(data);
 
-                            List<double[]> filterD1 = medFilter.returnFilter(Derivative.Deriv(fitler20));
+                            List<double[]> filterD1 = medFilter.returnFilter(Derivative.Deriv(filter20));
                             List<double[]> filterD2 = medFilter.returnFilter(Derivative.Deriv(filterD1));
 
                             int max = 0;
@@ -169,7 +169,7 @@ namespace ZalriRa
                             double temp = slop * (orgList[maxn][0] - orgList[id1][0]) + orgList[id1][1];
                             // Height is scaled by 1000 and rounded to two places before the
                             // comparison with 100 below.
-                            double intercept = Math.Round(( orgList[maxn][1] - temp)*1000, 2);
+                            double peakHeight = Math.Round(( orgList[maxn][1] - temp)*1000, 2);
                             double area = 0;
                             double part = 0;
 
@@ -177,7 +177,7 @@ namespace ZalriRa
                             int i1 = id1;
                             int i2 = id2;
 
-                            if (intercept > 100)
+                            if (peakHeight > 100)
                             {
                                 for (int j = id1 + 1; j < id2; j++)
                                 {
@@ -223,7 +223,7 @@ namespace ZalriRa
                             {
                                 // Peaks no higher than 100 in scaled units are reported with zero
                                 // height and area and both bounds at the window start.
-                                intercept = 0;
+                                peakHeight = 0;
                                 area = 0;
                                 id1 = 0;
                                 id2 = 0;
@@ -236,7 +236,7 @@ namespace ZalriRa
                             t.endP = indexstart + id2;
                             t.endTime = orgList[id2][0];
                             t.peakP = indexstart+maxn;
-                            t.PeakH = intercept;
+                            t.PeakH = peakHeight;
                             t.area = area;
                             t.Rtime =  orgList[maxn][0];
 
@@ -305,7 +305,7 @@ namespace ZalriRa
             sum2 = sum2 / data.Count;
 
             // Population standard deviation of the value column.
-            return sum2 = Math.Pow(sum2, 0.5);
+            return Math.Pow(sum2, 0.5);
         }
 
         private int PeakStart(List<double[]> data, int n)
