@@ -51,7 +51,7 @@ namespace SpaceM
                     if (info.Name.ToLower() == driveName.ToLower())
                     {
                         // If no drive matches, num stays 0 and 0 MB is reported.
-                        num = (long)info.TotalFreeSpace;
+                        num = info.TotalFreeSpace;
                     }
                 }
                 // Bytes to MB using integer division, so the fraction is dropped. For example,
@@ -98,10 +98,10 @@ namespace SpaceM
         /// </summary>
         private List<string> GetDirectory(string path)
         {
-            List<string> listittle = new List<string>();
+            List<string> folders = new List<string>();
             try
             {
-                DirectoryInfo direction = new DirectoryInfo(@path);
+                DirectoryInfo direction = new DirectoryInfo(path);
 
                 if (direction.GetDirectories() != null)
                 {
@@ -110,15 +110,15 @@ namespace SpaceM
                     if (directory != null && directory.Length > 0)
                         for (int i = 0; i < directory.Length; i++)
                         {
-                            listittle.Add(directory[i].FullName);
+                            folders.Add(directory[i].FullName);
                         }
                 }
-                return listittle;
+                return folders;
             }
             catch (Exception e)
             {
                 Trace.Write(e);
-                return listittle;
+                return folders;
             }
 
         }
@@ -129,10 +129,10 @@ namespace SpaceM
         /// </summary>
         private List<SpaceInfo> GetDirectorytime(string path)
         {
-            List<SpaceInfo> listittle = new List<SpaceInfo>();
+            List<SpaceInfo> folders = new List<SpaceInfo>();
             try
             {
-                DirectoryInfo direction = new DirectoryInfo(@path);
+                DirectoryInfo direction = new DirectoryInfo(path);
 
                 if (direction.GetDirectories() != null)
                 {
@@ -141,15 +141,15 @@ namespace SpaceM
                     if (directory != null && directory.Length > 0)
                         for (int i = 0; i < directory.Length; i++)
                         {
-                            listittle.Add(new SpaceInfo(directory[i].FullName, directory[i].CreationTime));
+                            folders.Add(new SpaceInfo(directory[i].FullName, directory[i].CreationTime));
                         }
                 }
-                return listittle;
+                return folders;
             }
             catch (Exception e)
             {
                 Trace.Write(e);
-                return listittle;
+                return folders;
             }
 
         }
@@ -158,24 +158,24 @@ namespace SpaceM
         /// </summary>
         public List<string> GetDirectoryTwo(string path)
         {
-            List<string> listith = new List<string>();
+            List<string> result = new List<string>();
             try
             {
-                List<string> listitm = GetDirectory(path);
+                List<string> folders = GetDirectory(path);
 
-                if (listitm.Count > 0)
+                if (folders.Count > 0)
                 {
-                    foreach (var v in listitm)
+                    foreach (var v in folders)
                     {
-                        listith.AddRange(GetDirectory(v));
+                        result.AddRange(GetDirectory(v));
                     }
                 }
-                return listith;
+                return result;
             }
             catch (Exception e)
             {
                 Trace.Write(e);
-                return listith;
+                return result;
             }
 
         }
@@ -184,31 +184,31 @@ namespace SpaceM
         /// </summary>
         public List<SpaceInfo> GetDirectoryTwoTime(string path)
         {
-            List<SpaceInfo> listith = new List<SpaceInfo>();
+            List<SpaceInfo> result = new List<SpaceInfo>();
             try
             {
                 // Walks the root, then the year folders, then the month folders, and collects the
                 // folders inside each one with their creation time. These are the third-level
                 // folders that get deleted.
                 List<string> ret = GetDirectory(path);
-                List<string> listitm = new List<string>();
+                List<string> folders = new List<string>();
                 foreach (var v in ret)
                 {
-                    listitm.AddRange(GetDirectory(v));
+                    folders.AddRange(GetDirectory(v));
                 }
-                if (listitm.Count > 0)
+                if (folders.Count > 0)
                 {
-                    foreach (var v in listitm)
+                    foreach (var v in folders)
                     {
-                        listith.AddRange(GetDirectorytime(v));
+                        result.AddRange(GetDirectorytime(v));
                     }
                 }
-                return listith;
+                return result;
             }
             catch (Exception e)
             {
                 Trace.Write(e);
-                return listith;
+                return result;
             }
 
         }
@@ -218,7 +218,7 @@ namespace SpaceM
         /// </summary>
         public List<SpaceInfo> GetDirectoryTwoTime(string path, int month)
         {
-            List<SpaceInfo> listith = new List<SpaceInfo>();
+            List<SpaceInfo> result = new List<SpaceInfo>();
             try
             {
                 // Year folders ("yyyy年") earlier than the cutoff year hold only expired
@@ -228,7 +228,7 @@ namespace SpaceM
                 {
                     if (string.CompareOrdinal(Path.GetFileName(y), cutoffyear) < 0)
                         foreach (var v in GetDirectory(y))
-                            listith.AddRange(GetDirectorytime(v));
+                            result.AddRange(GetDirectorytime(v));
                 }
                 // Then the cutoff year's folder is read, and the current year's too when the
                 // cutoff falls in an earlier year.
@@ -237,36 +237,36 @@ namespace SpaceM
                     // path is joined with no separator added, so stringfile must end with a
                     // directory separator for the year folder to resolve.
                     path = path + string.Format("{0:yyyy}", DateTime.Now.AddMonths(-month)) + "年";
-                    List<string> listitm = GetDirectory(path);
-                    if (listitm.Count > 0)
+                    List<string> folders = GetDirectory(path);
+                    if (folders.Count > 0)
                     {
-                        foreach (var v in listitm)
+                        foreach (var v in folders)
                         {
                             // These are the folders one level below each folder inside the year
                             // folder, matching the depth used by the size-based scan.
-                            listith.AddRange(GetDirectorytime(v));
+                            result.AddRange(GetDirectorytime(v));
                         }
                     }
                 }
                 else
                 {
                     string filestr = path + string.Format("{0:yyyy}", DateTime.Now.AddMonths(-month)) + "年";
-                    List<string> listitm = GetDirectory(filestr);
-                    listitm.AddRange(GetDirectory(path + string.Format("{0:yyyy}", DateTime.Now) + "年"));
-                    if (listitm.Count > 0)
+                    List<string> folders = GetDirectory(filestr);
+                    folders.AddRange(GetDirectory(path + string.Format("{0:yyyy}", DateTime.Now) + "年"));
+                    if (folders.Count > 0)
                     {
-                        foreach (var v in listitm)
+                        foreach (var v in folders)
                         {
-                            listith.AddRange(GetDirectorytime(v));
+                            result.AddRange(GetDirectorytime(v));
                         }
                     }
                 }
-                return listith;
+                return result;
             }
             catch (Exception e)
             {
                 Trace.Write(e);
-                return listith;
+                return result;
             }
         }
 
@@ -275,29 +275,29 @@ namespace SpaceM
         /// </summary>
         public List<string> DelFileNull(string path)
         {
-            List<string> listith = new List<string>();
+            List<string> result = new List<string>();
             try
             {
-                List<string> listitm = GetDirectory(path);
+                List<string> folders = GetDirectory(path);
 
-                if (listitm.Count > 0)
+                if (folders.Count > 0)
                 {
-                    foreach (var v in listitm)
+                    foreach (var v in folders)
                     {
                         // Treats a folder as empty only when it has neither files nor subfolders.
                         string[] filesystem = Directory.GetFileSystemEntries(v);
                         if (filesystem.Length == 0)
                         {
-                            listith.Add(v);
+                            result.Add(v);
                         }
                     }
                 }
-                return listith;
+                return result;
             }
             catch (Exception e)
             {
                 Trace.Write(e);
-                return listith;
+                return result;
             }
 
         }
