@@ -48,12 +48,12 @@ namespace SQLiteOperate
             try
             {
 
-                using (SQLiteConnection memo = new SQLiteConnection(dbpathback))
+                using (SQLiteConnection backup = new SQLiteConnection(dbpathback))
                 {
-                    memo.Open();
+                    backup.Open();
                     // Copies the whole main database page by page (-1) into the backup file; conn
                     // must already be open or this throws and is only traced.
-                    conn.BackupDatabase(memo, "main", "main", -1, null, 0);
+                    conn.BackupDatabase(backup, "main", "main", -1, null, 0);
                 }
             }
             catch (Exception ex)
@@ -220,8 +220,7 @@ namespace SQLiteOperate
             {
                 SQLiteCommand cmd = new SQLiteCommand(conn);
                 cmd.CommandText = cmdstr;
-                int res = cmd.ExecuteNonQuery();
-                return res;
+                return cmd.ExecuteNonQuery();
             }
             catch (Exception ex)
             {
