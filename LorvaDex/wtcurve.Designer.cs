@@ -28,7 +28,7 @@ namespace LorvaDex
             this.MidTemp = new System.Windows.Forms.Label();
             this.Drawboard = new System.Windows.Forms.Panel();
             this.MaxTemp = new System.Windows.Forms.Label();
-            this.MixTemp = new System.Windows.Forms.Label();
+            this.MinTemp = new System.Windows.Forms.Label();
             this.SuspendLayout();
             // 
             // label1
@@ -65,20 +65,20 @@ namespace LorvaDex
             this.MaxTemp.TabIndex = 3;
             this.MaxTemp.Text = "100-";
             // 
-            // MixTemp
+            // MinTemp
             // 
-            this.MixTemp.AutoSize = true;
-            this.MixTemp.Location = new System.Drawing.Point(29, 92);
-            this.MixTemp.Name = "MixTemp";
-            this.MixTemp.Size = new System.Drawing.Size(17, 12);
-            this.MixTemp.TabIndex = 4;
-            this.MixTemp.Text = "0-";
+            this.MinTemp.AutoSize = true;
+            this.MinTemp.Location = new System.Drawing.Point(29, 92);
+            this.MinTemp.Name = "MinTemp";
+            this.MinTemp.Size = new System.Drawing.Size(17, 12);
+            this.MinTemp.TabIndex = 4;
+            this.MinTemp.Text = "0-";
             // 
             // wtcurve
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.Controls.Add(this.MixTemp);
+            this.Controls.Add(this.MinTemp);
             this.Controls.Add(this.MaxTemp);
             this.Controls.Add(this.Drawboard);
             this.Controls.Add(this.MidTemp);
@@ -97,6 +97,6 @@ namespace LorvaDex
         private System.Windows.Forms.Label MidTemp;
         private System.Windows.Forms.Panel Drawboard;
         private System.Windows.Forms.Label MaxTemp;
-        private System.Windows.Forms.Label MixTemp;
+        private System.Windows.Forms.Label MinTemp;
     }
 }

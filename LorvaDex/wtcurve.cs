@@ -42,17 +42,17 @@ namespace LorvaDex
             InitializeComponent();
         }
 
-        public void InitPaint(List<Point>PrePoint, int process ,int MixTemp , int MaxTemp)
+        public void InitPaint(List<Point>PrePoint, int process ,int MinTemp , int MaxTemp)
         {
             // Every label is derived from the minimum, so the scale always spans 100 degrees. The
             // MaxTemp argument does not affect the labels.
-            this.MaxTemp.Text = (MixTemp + 100) .ToString() + "-";
-            this.MixTemp.Text = MixTemp.ToString() + "-";
-            MidTemp.Text = (MixTemp + 50).ToString() + "-";
+            this.MaxTemp.Text = (MinTemp + 100) .ToString() + "-";
+            this.MinTemp.Text = MinTemp.ToString() + "-";
+            MidTemp.Text = (MinTemp + 50).ToString() + "-";
 
-            fYMixSlice = MixTemp;
+            fYMinSlice = MinTemp;
             // The first curve point starts at the minimum, which is the bottom edge of the plot.
-            YPoints[0] = MixTemp;
+            YPoints[0] = MinTemp;
             for (int i = 0; i <PrePoint.Count; i++)
             {
                 BGPoints.Add(new Point(PrePoint[i].X, PrePoint[i].Y));
@@ -92,10 +92,10 @@ namespace LorvaDex
                 for (int i = 0; i < BGPoints.Count; i++)
                 {
                     X = BGPoints[i].X;
-                    // Screen Y is fltHeight - value + fYMixSlice, so the minimum temperature lands
+                    // Screen Y is fltHeight - value + fYMinSlice, so the minimum temperature lands
                     // on the bottom edge: with minimum 30 and height 100, a value of 30 maps to Y
                     // 100 and a value of 130 maps to Y 0.
-                    Y = fltHeight - BGPoints[i].Y + fYMixSlice;
+                    Y = fltHeight - BGPoints[i].Y + fYMinSlice;
                     objCurvePoints[i] = new PointF(X, Y);
                 }
                 objGraphics.DrawCurve(objPen, objCurvePoints, 0.1f);
@@ -120,7 +120,7 @@ namespace LorvaDex
                 for (int i = 0; i < XPoints.Count; i++)
                 {
                     X = XPoints[i];
-                    Y = fltHeight-YPoints[i] + fYMixSlice;
+                    Y = fltHeight-YPoints[i] + fYMinSlice;
                     objCurvePoints[i] = new PointF(X, Y);
                 }
                 objGraphics.DrawCurve(objPen, objCurvePoints, 0.1f);
@@ -135,17 +135,15 @@ namespace LorvaDex
         public Bitmap CreateImage()
         {
             InitializeGraph();
-            int intXPointsCount = XPoints.Count;
-            int intYPointsCount = YPoints.Count;
             //两个数量相等时可有进行绘图
-            if (intYPointsCount == intXPointsCount)
+            if (YPoints.Count == XPoints.Count)
             {
                 DrawContent(ref objGraphics, clrsCurveColors[1]);
             }
             return objBitmap;
         }
 
-        private float fYMixSlice;
+        private float fYMinSlice;
 
         /// <summary>
         /// 添加坐标

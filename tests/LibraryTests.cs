@@ -30,7 +30,7 @@ namespace GCAnalyzer.Tests
                 form.Controls.Add(curve);
                 form.Show();
                 Application.DoEvents();
-                Assert.Equal("30-", curve.Controls.Find("MixTemp", true)[0].Text);
+                Assert.Equal("30-", curve.Controls.Find("MinTemp", true)[0].Text);
                 Assert.Equal("80-", curve.Controls.Find("MidTemp", true)[0].Text);
                 Assert.Equal("130-", curve.Controls.Find("MaxTemp", true)[0].Text);
                 curve.DrawPoint(40, 60);
