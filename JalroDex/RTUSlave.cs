@@ -31,9 +31,9 @@ namespace JalroDex
         [DllImport("LibModbus.dll", CharSet = CharSet.Unicode)]
         private static extern UInt32 fnLibModbusSlave485Init(byte port, int BaudRate);     //外部调用的C++函数
         [DllImport("LibModbus.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void fnLibModbusSlaveHoldingRegister(UInt32 handle, SlaveReadHoldingRegister callslavereadholdingreg, SlaveWriteHoldingRegister callslavewirteholdingreg, UInt16 startAddr, UInt16 NReg);
+        private static extern void fnLibModbusSlaveHoldingRegister(UInt32 handle, SlaveReadHoldingRegister callslavereadholdingreg, SlaveWriteHoldingRegister callslavewriteholdingreg, UInt16 startAddr, UInt16 NReg);
         [DllImport("LibModbus.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void fnLibModbusSlaveCoilsRegister(UInt32 handle, SlaveReadCoilsRegister callslavereadcoilsreg, SlaveWriteCoilsRegister callslavewirtecoilsreg, UInt16 startAddr, UInt16 NReg);
+        private static extern void fnLibModbusSlaveCoilsRegister(UInt32 handle, SlaveReadCoilsRegister callslavereadcoilsreg, SlaveWriteCoilsRegister callslavewritecoilsreg, UInt16 startAddr, UInt16 NReg);
         //LibModbus的关闭Slave端口功能函数
         [DllImport("LibModbus.dll")]
         private static extern UInt32 fnLibModbusSlaveClose(uint handle);
@@ -102,7 +102,7 @@ namespace JalroDex
         private void setHoldingRegisterFunc(UInt16 startaddr, UInt16 nreg)
         {
             MySlaveReadHoldingRegister = new SlaveReadHoldingRegister(slavereadhreg);
-            MySlaveWriteHoldingRegister = new SlaveWriteHoldingRegister(slavewirtehreg);
+            MySlaveWriteHoldingRegister = new SlaveWriteHoldingRegister(slavewritehreg);
             fnLibModbusSlaveHoldingRegister(hModbusHandle, MySlaveReadHoldingRegister, MySlaveWriteHoldingRegister, startaddr, nreg);
         }
         private static UInt16 slavereadhreg(UInt16 address)
@@ -112,7 +112,7 @@ namespace JalroDex
             address--;//慎重
             return retVal;
         }
-        private static void slavewirtehreg(UInt16 address, UInt16 value)
+        private static void slavewritehreg(UInt16 address, UInt16 value)
         {
             // Writes are only logged to the console and not stored.
             Console.WriteLine("MoudbusSlave Wirte adder:" + address.ToString() + " value:" + value.ToString());
@@ -120,7 +120,7 @@ namespace JalroDex
         private void setCoilsRegisterFunc(UInt16 startaddr, UInt16 nreg)
         {
             MySlaveReadCoilsRegister = new SlaveReadCoilsRegister(slavereadcreg);
-            MySlaveWriteCoilsRegister = new SlaveWriteCoilsRegister(slavewirtecreg);
+            MySlaveWriteCoilsRegister = new SlaveWriteCoilsRegister(slavewritecreg);
             fnLibModbusSlaveCoilsRegister(hModbusHandle, MySlaveReadCoilsRegister, MySlaveWriteCoilsRegister, startaddr, nreg);
         }
         /// <summary>
@@ -128,10 +128,9 @@ namespace JalroDex
         /// </summary>
         private static UInt16 slavereadcreg(UInt16 address)
         {
-            UInt16 retVal = 0;
-            return retVal;
+            return 0;
         }
-        private static void slavewirtecreg(UInt16 address, UInt16 value)
+        private static void slavewritecreg(UInt16 address, UInt16 value)
         {
 
         }

@@ -156,8 +156,7 @@ namespace JalroDex
         public int ReadInputStatus(UInt16 addr, UInt16 num,String ip,UInt16 wport, ref Char[] buf)
         {
             int state = 0;
-            byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip + "\0");
+            byte[] addrs = Encoding.Unicode.GetBytes(ip + "\0");
             state = fnReadInputStatus(hModbusHandle, 1, (UInt16)(addr - 1), num, buf, addrs, wport);
             return state;
         }
@@ -170,8 +169,7 @@ namespace JalroDex
         public int ReadHoldingReg(UInt16 addr, UInt16 num, String ip,UInt16 wport, ref UInt16[] buf)
         {
             int state = -1;
-            byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip + "\0");
+            byte[] addrs = Encoding.Unicode.GetBytes(ip + "\0");
             // Only this method catches exceptions, returning -1; the others let them propagate.
             try
             {
@@ -191,8 +189,7 @@ namespace JalroDex
         public int ReadInputReg(UInt16 addr, UInt16 num, String ip, UInt16 wport, ref UInt16[] buf)
         {
             int state = 0;
-            byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip + "\0");
+            byte[] addrs = Encoding.Unicode.GetBytes(ip + "\0");
             state = fnReadInputReg(hModbusHandle, 1, (UInt16)(addr - 1), num, buf, addrs, wport);
             return state;
         }
@@ -204,8 +201,7 @@ namespace JalroDex
         public int WriteSingleCoil(UInt16 addr, UInt16 state,String ip,UInt16 wport)
         {
             int flag = 0;
-            byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip + "\0");
+            byte[] addrs = Encoding.Unicode.GetBytes(ip + "\0");
             flag = fnWriteSingleCoil(hModbusHandle, 1, (UInt16)(addr - 1), state, addrs, wport);
             return flag;
         }
@@ -217,8 +213,7 @@ namespace JalroDex
         public int WriteHoldingReg(UInt16 addr, UInt16 state, String ip, UInt16 wport)
         {
             int flag = 0;
-            byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip + "\0");
+            byte[] addrs = Encoding.Unicode.GetBytes(ip + "\0");
             flag = fnWriteHoldingReg(hModbusHandle, 1, (UInt16)(addr - 1), state, addrs, wport);
 
             return flag;
@@ -232,8 +227,7 @@ namespace JalroDex
         public int WriteMultipleRegs(UInt16 addr, UInt16 num, String ip, UInt16 wport,ref UInt16[] buf)
         {
             int flag = 0;
-            byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip + "\0");
+            byte[] addrs = Encoding.Unicode.GetBytes(ip + "\0");
             flag = fnWriteMultipleRegs(hModbusHandle, 1, (UInt16)(addr - 1), num, buf, addrs, wport);
             return flag;
         }
@@ -244,8 +238,7 @@ namespace JalroDex
         public int ReportSlaveID(UInt16 addr, UInt16 num, String ip, UInt16 wport, ref Char[] buf)
         {
             int state = 0;
-            byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip + "\0");
+            byte[] addrs = Encoding.Unicode.GetBytes(ip + "\0");
             state = fnReportSlaveID(hModbusHandle, buf, addrs, wport);
             return state;
         }
@@ -258,8 +251,7 @@ namespace JalroDex
         public int MaskWriteReg(UInt16 addr, UInt16 amask, UInt16 omask, String ip, UInt16 wport)
         {
             int flag = 0;
-            byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip + "\0");
+            byte[] addrs = Encoding.Unicode.GetBytes(ip + "\0");
             flag = fnMaskWriteReg(hModbusHandle, 1, (UInt16)(addr - 1), amask, omask, addrs, wport);
             
             return flag;
@@ -275,8 +267,7 @@ namespace JalroDex
         public int ReadWriteMultipleRegs(UInt16 waddr, UInt16 wnum, UInt16 raddr, UInt16 rnum,String ip, UInt16 wport,ref UInt16[] buf)
         {
             int flag = 0;
-            byte[] addrs;
-            addrs = Encoding.Unicode.GetBytes(ip + "\0");
+            byte[] addrs = Encoding.Unicode.GetBytes(ip + "\0");
             // buf receives the read values.
             flag = fnReadWriteMultipleRegs(hModbusHandle, 1, (UInt16)(waddr - 1), wnum, (UInt16)(raddr - 1), rnum, buf, addrs, wport);
             return flag;

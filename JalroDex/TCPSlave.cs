@@ -9,7 +9,7 @@ namespace JalroDex
     public class TCPSlave
     {
         //Modbus的Slave端功能函数
-        #region "QuareRen"
+        #region "JalroDex"
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         private delegate UInt16 SlaveReadHoldingRegister(UInt16 address);
@@ -23,9 +23,9 @@ namespace JalroDex
         [DllImport("LibModbus.dll", CharSet = CharSet.Unicode)]
         private static extern UInt32 fnLibModbusSlaveInit();  //外部调用的C++函数
         [DllImport("LibModbus.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void fnLibModbusSlaveHoldingRegister(UInt32 handle, SlaveReadHoldingRegister callslavereadholdingreg, SlaveWriteHoldingRegister callslavewirteholdingreg, UInt16 startAddr, UInt16 NReg);
+        private static extern void fnLibModbusSlaveHoldingRegister(UInt32 handle, SlaveReadHoldingRegister callslavereadholdingreg, SlaveWriteHoldingRegister callslavewriteholdingreg, UInt16 startAddr, UInt16 NReg);
         [DllImport("LibModbus.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void fnLibModbusSlaveCoilsRegister(UInt32 handle, SlaveReadCoilsRegister callslavereadcoilsreg, SlaveWriteCoilsRegister callslavewirtecoilsreg, UInt16 startAddr, UInt16 NReg);
+        private static extern void fnLibModbusSlaveCoilsRegister(UInt32 handle, SlaveReadCoilsRegister callslavereadcoilsreg, SlaveWriteCoilsRegister callslavewritecoilsreg, UInt16 startAddr, UInt16 NReg);
         //LibModbus的关闭Slave端口功能函数
         [DllImport("LibModbus.dll")]
         private static extern UInt32 fnLibModbusSlaveClose(uint handle);
@@ -95,7 +95,7 @@ namespace JalroDex
         public void setHoldingRegisterFunc(UInt16 startaddr, UInt16 nreg)
         {
             MySlaveReadHoldingRegister = new SlaveReadHoldingRegister(slavereadhreg);
-            MySlaveWriteHoldingRegister = new SlaveWriteHoldingRegister(slavewirtehreg);
+            MySlaveWriteHoldingRegister = new SlaveWriteHoldingRegister(slavewritehreg);
             fnLibModbusSlaveHoldingRegister(hModbusHandle, MySlaveReadHoldingRegister, MySlaveWriteHoldingRegister, startaddr, nreg);
         }
 
@@ -106,7 +106,7 @@ namespace JalroDex
             address--;//慎重
             return retVal;
         }
-        private static void slavewirtehreg(UInt16 address, UInt16 value)
+        private static void slavewritehreg(UInt16 address, UInt16 value)
         {
              
         }
@@ -114,7 +114,7 @@ namespace JalroDex
         public void setCoilsRegisterFunc(UInt16 startaddr, UInt16 nreg)
         {
             MySlaveReadCoilsRegister = new SlaveReadCoilsRegister(slavereadcreg);
-            MySlaveWriteCoilsRegister = new SlaveWriteCoilsRegister(slavewirtecreg);
+            MySlaveWriteCoilsRegister = new SlaveWriteCoilsRegister(slavewritecreg);
             fnLibModbusSlaveCoilsRegister(hModbusHandle, MySlaveReadCoilsRegister, MySlaveWriteCoilsRegister, startaddr, nreg);
         }
         /// <summary>
@@ -122,12 +122,9 @@ namespace JalroDex
         /// </summary>
         private static UInt16 slavereadcreg(UInt16 address)
         {
-
-            UInt16 retVal = 0;
-            
-            return retVal;
+            return 0;
         }
-        private static void slavewirtecreg(UInt16 address, UInt16 value)
+        private static void slavewritecreg(UInt16 address, UInt16 value)
         {
         }
       
