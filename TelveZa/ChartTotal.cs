@@ -410,7 +410,7 @@ namespace TelveZa
                Font f = new Font("宋体", 10);
                // Legend names are stacked one font height apart from the top-left of the plot
                // area, in XYPoints order.
-               g.DrawString(vocE.Name, f, brush, GAxisLeft, (float)GAxisTop + i * f.Height + 3);
+               g.DrawString(vocE.Name, f, brush, GAxisLeft, GAxisTop + i * f.Height + 3);
                pen.Dispose();
                brush.Dispose();
                pen1.Dispose();
@@ -427,8 +427,8 @@ namespace TelveZa
                 // axes.
                 if (e.X < GAxisRight && e.X > GAxisLeft && e.Y > GAxisTop && e.Y < GAxisBottom)//鼠标位于坐标内
                 {
-                    this.MouseStart.X = (float)(e.X);
-                    this.MouseStart.Y = (float)(e.Y);
+                    this.MouseStart.X = e.X;
+                    this.MouseStart.Y = e.Y;
                     this.drawkine = true;
                 }
             }
@@ -444,16 +444,16 @@ namespace TelveZa
                     long rx = GetRealX(e.X);
                     DateTime time = new DateTime(rx);
                     label1.Text = string.Format("x={0},y={1:0.00}", time.ToString("M-d H:m"), ry);
-                    this.MouseEnd.X = (float)e.X;
-                    this.MouseEnd.Y = (float)e.Y;
+                    this.MouseEnd.X = e.X;
+                    this.MouseEnd.Y = e.Y;
                 }
             }
             catch
             { }
             if (this.drawkine)
             {
-                this.MouseEnd.X = (float)(e.X);
-                this.MouseEnd.Y = (float)(e.Y);
+                this.MouseEnd.X = e.X;
+                this.MouseEnd.Y = e.Y;
                 // The drag end is clamped to the axes, so the zoom box never reaches past the
                 // plotted range.
                 if (e.X > GAxisRight)

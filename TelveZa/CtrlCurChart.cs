@@ -289,7 +289,7 @@ namespace TelveZa
                     else
                         XYPointZoom.Clear();
                     //显示比例大于1:2时,压缩数据
-                    if (((float)XYPoints.Count / (GAxisRight - GAxisLeft)) > (float)(2)
+                    if (((float)XYPoints.Count / (GAxisRight - GAxisLeft)) > 2
                         && XK < (GAxisRight - GAxisLeft)
                         && XK > 0)
                     {
@@ -1042,7 +1042,7 @@ namespace TelveZa
                     Width = this.Size.Width,
                     Height = this.Size.Height
                 });
-                float span = (float)(GAxisBottom - GAxisTop) / 5;
+                float span = (GAxisBottom - GAxisTop) / 5;
                 float gy = GAxisBottom;
                 for (int i = 0; i < Entitys.Count; i++)
                 {

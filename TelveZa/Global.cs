@@ -1,5 +1,4 @@
 using ZalriRa;
-using TelveZa;
 using System.Collections.Generic;
 using System;
 

@@ -28,7 +28,7 @@ namespace TelveZa
             {
                 case 1:
                     break;
-                case 2:
+                case (int)GlobalJALVEDOR.AdjsutFunctionType.AFT_Linear:
                     // CountType picks the reading: 0 area, 1 height, 2 half-width. For example,
                     // BValue 2, CValue 0.5 and area 10 give 20.5.
                     switch (GlobalJALVEDOR.vocparamlist[index].CountType)
@@ -46,7 +46,7 @@ namespace TelveZa
                             break;
                     }
                     break;
-                case 3:
+                case (int)GlobalJALVEDOR.AdjsutFunctionType.AFT_Segment:
                     break;
                 default:
                     break;
@@ -68,7 +68,7 @@ namespace TelveZa
             {
                 case 1:
                     break;
-                case 2:
+                case (int)GlobalJALVEDOR.AdjsutFunctionType.AFT_Linear:
                     switch (GlobalJALVEDOR.vocparamlist[index].CountType)
                     {
                         case 0:
@@ -82,7 +82,7 @@ namespace TelveZa
                             break;
                     }
                     break;
-                case 3:
+                case (int)GlobalJALVEDOR.AdjsutFunctionType.AFT_Segment:
                     switch (GlobalJALVEDOR.vocparamlist[index].CountType)
                     {
                         case 0:
@@ -152,7 +152,7 @@ namespace TelveZa
             {
                 case 1:
                     break;
-                case 2:
+                case (int)GlobalJALVEDOR.AdjsutFunctionType.AFT_Linear:
                     switch (GlobalJALVEDOR.vocparamlist[index].CountType)
                     {
                         case 0:
@@ -166,7 +166,7 @@ namespace TelveZa
                             break;
                     }
                     break;
-                case 3:
+                case (int)GlobalJALVEDOR.AdjsutFunctionType.AFT_Segment:
                     switch (GlobalJALVEDOR.vocparamlist[index].CountType)
                     {
                         case 0:

@@ -269,7 +269,7 @@ namespace TelveZa
                     VOCEntity vocen = GlobalJALVEDOR.vocparamlist[i];
                     // Only compounds with AdjustType 3 get segmented calibration. A compound with
                     // no checked points adds no segment.
-                    if (vocen.AdjustType ==3)
+                    if (vocen.AdjustType == (int)GlobalJALVEDOR.AdjsutFunctionType.AFT_Segment)
                     {
                         // qiditag counts the checked points handled so far. Zero means the next
                         // segment starts at the origin.
