@@ -59,8 +59,8 @@ namespace TelveZa
                      {
                          // A line without a tab makes index [1] throw, and conversion uses the
                          // current culture's decimal separator.
-                         dTime = Convert.ToDouble((readstr[index].Split('\t'))[0]);
-                         dPa = Convert.ToDouble((readstr[index].Split('\t'))[1]);
+                         dTime = Convert.ToDouble(readstr[index].Split('\t')[0]);
+                         dPa = Convert.ToDouble(readstr[index].Split('\t')[1]);
                          if (!Double.IsNaN(dTime) && !Double.IsNaN(dPa))
                          {
                              if (data_value == null)

@@ -47,8 +47,7 @@ namespace TelveZa
                 string configPath = string.Format("{0}CKVsys.ini", AppDomain.CurrentDomain.BaseDirectory);
                 JALVEDORIni inicfg = new JALVEDORIni();
                 inicfg.Init(configPath);
-                string path = inicfg.ReadValue("sysinfo", "path");
-                return path;
+                return inicfg.ReadValue("sysinfo", "path");
             }
             catch (Exception ex)
             {
@@ -64,26 +63,26 @@ namespace TelveZa
         public bool ReadPath()
         {
             //获取根目录
-            string roodpath = AppDomain.CurrentDomain.BaseDirectory;
-            Directory.SetCurrentDirectory(roodpath + "\\..");
-            roodpath = Directory.GetCurrentDirectory();
+            string rootpath = AppDomain.CurrentDomain.BaseDirectory;
+            Directory.SetCurrentDirectory(rootpath + "\\..");
+            rootpath = Directory.GetCurrentDirectory();
             //GC_DataPro下
-            GlobalJALVEDOR.FolderConfHist = string.Format("{0}\\GC_Config\\GC_DataPro", roodpath);
+            GlobalJALVEDOR.FolderConfHist = string.Format("{0}\\GC_Config\\GC_DataPro", rootpath);
             Utility.CreateFloder(GlobalJALVEDOR.FolderConfHist);
 
             //GC_CfgBak下
-            GlobalJALVEDOR.SysConfPath = string.Format("{0}\\GC_Config\\GC_CfgBak\\GC_DataPro", roodpath);
+            GlobalJALVEDOR.SysConfPath = string.Format("{0}\\GC_Config\\GC_CfgBak\\GC_DataPro", rootpath);
             Utility.CreateFloder(GlobalJALVEDOR.SysConfPath);
             //GC_Set下
-            GlobalJALVEDOR.filecy = string.Format("{0}\\GC_Config\\GC_Set\\运行表", roodpath);
+            GlobalJALVEDOR.filecy = string.Format("{0}\\GC_Config\\GC_Set\\运行表", rootpath);
             // The three run-table fields are set to the same folder.
-            GlobalJALVEDOR.filezer = string.Format("{0}\\GC_Config\\GC_Set\\运行表", roodpath);
-            GlobalJALVEDOR.filebq = string.Format("{0}\\GC_Config\\GC_Set\\运行表", roodpath);
+            GlobalJALVEDOR.filezer = string.Format("{0}\\GC_Config\\GC_Set\\运行表", rootpath);
+            GlobalJALVEDOR.filebq = string.Format("{0}\\GC_Config\\GC_Set\\运行表", rootpath);
             //GC_User下
-            string path = VOCEntityConfig.Instance.ReadUser(string.Format("{0}\\GC_Config\\GC_PATH.ini", roodpath));
+            string path = VOCEntityConfig.Instance.ReadUser(string.Format("{0}\\GC_Config\\GC_PATH.ini", rootpath));
             if (String.IsNullOrEmpty(path))
             {
-                path = String.Format(@"{0}\GC_User", roodpath);
+                path = String.Format(@"{0}\GC_User", rootpath);
 
             }
 
@@ -125,8 +124,8 @@ namespace TelveZa
         {
             try
             {
-                string roodpath = AppDomain.CurrentDomain.BaseDirectory;
-                String configPath = string.Format("{0}CKAxisRange.config", roodpath);
+                string rootpath = AppDomain.CurrentDomain.BaseDirectory;
+                String configPath = string.Format("{0}CKAxisRange.config", rootpath);
                 //声明Xml文档对象
                 XmlDocument xmldoc = new XmlDocument();
 

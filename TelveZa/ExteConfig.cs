@@ -102,7 +102,7 @@ namespace TelveZa
                                 else if (ce.Name == "cyname")
                                     GlobalJALVEDOR.cyname = ce.InnerText;
                                 else if (ce.Name == "zeroname")
-                                    GlobalJALVEDOR.zeroNmae = ce.InnerText;
+                                    GlobalJALVEDOR.zeroName = ce.InnerText;
                                 else if (ce.Name == "bqname")
                                     GlobalJALVEDOR.bqname = ce.InnerText;
                                 else if (ce.Name == "RSD")
@@ -230,7 +230,7 @@ namespace TelveZa
                 CL.InnerText = GlobalJALVEDOR.cyname;
                 root.AppendChild(CL);
                 CL = doc.CreateElement("zeroname");
-                CL.InnerText = GlobalJALVEDOR.zeroNmae;
+                CL.InnerText = GlobalJALVEDOR.zeroName;
                 root.AppendChild(CL);
                 CL = doc.CreateElement("bqname");
                 CL.InnerText = GlobalJALVEDOR.bqname;

@@ -205,7 +205,7 @@ namespace TelveZa
         public static string filecy = AppDomain.CurrentDomain.BaseDirectory + "运行表";
         public static string cyname = null;
         public static string filezer = AppDomain.CurrentDomain.BaseDirectory + "运行表";
-        public static string zeroNmae = null;
+        public static string zeroName = null;
         public static string filebq = AppDomain.CurrentDomain.BaseDirectory + "运行表";
         public static string bqname = null;
         public static int dieqi = 3;

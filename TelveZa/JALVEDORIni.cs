@@ -43,7 +43,7 @@ namespace TelveZa
           
                 StringBuilder returnval = new StringBuilder(255);
                 // Values longer than 254 characters are cut off by the 255-character buffer.
-                int i = GetPrivateProfileString(section, key, defvalue, returnval, 255, filePath);
+                GetPrivateProfileString(section, key, defvalue, returnval, 255, filePath);
                 return returnval.ToString();
             }
             catch(Exception ex)

@@ -74,13 +74,11 @@ namespace TelveZa
                 GlobalComponent.filter4 = Convert.ToInt16(strs[3]);
                 GlobalComponent.filter5 = Convert.ToInt16(strs[4]);
 
-                str = null;
                 str = _ini.ReadValue("INFO", "deriv");
                 strs = str.Split(',');
                 GlobalComponent.deriv1 = Convert.ToInt16(strs[0]);
                 GlobalComponent.deriv2 = Convert.ToInt16(strs[1]);
 
-                str = null;
                 str = _ini.ReadValue("INFO", "peak");
                 strs = str.Split(',');
                 GlobalComponent.peakH = Convert.ToDouble(strs[0]);
@@ -88,42 +86,33 @@ namespace TelveZa
                 GlobalComponent.peakA = Convert.ToDouble(strs[2]);
                 GlobalComponent.peakX = Convert.ToDouble(strs[3]);
 
-                str = null;
                 str = _ini.ReadValue("INFO", "slicing");
                 GlobalComponent.peakslicing=Convert.ToInt16(str);
 
 
-                str = null;
                 str = _ini.ReadValue("INFO", "time");
                 strs = str.Split(',');
                 GlobalComponent.timeStart = Convert.ToDouble(strs[0]);
                 GlobalComponent.timeEnd = Convert.ToDouble(strs[1]);
 
-                str = null;
                 str = _ini.ReadValue("INFO", "peakwindow");
                 GlobalComponent.peakwindow = Convert.ToInt16(str);
 
-                str = null;
                 str = _ini.ReadValue("COM", "name");
                 GlobalJALVEDOR.serialname = str;
 
-                str = null;
                 str = _ini.ReadValue("COM", "baudrate");
                 GlobalJALVEDOR.serialbaudrate = Convert.ToInt16(str);
 
-                str = null;
                 str = _ini.ReadValue("COM", "timeout");
                 GlobalJALVEDOR.serialtimeout = Convert.ToInt16(str);
 
-                str = null;
                 str = _ini.ReadValue("socket", "ip");
                 GlobalJALVEDOR.hostadd =str;
 
-                str = null;
                 str = _ini.ReadValue("socket", "tcpport");
                 GlobalJALVEDOR.tcpport = Convert.ToInt16(str);
 
-                str = null;
                 str = _ini.ReadValue("socket", "modbusport");
                 GlobalJALVEDOR.modbusport = Convert.ToInt16(str);
                 
@@ -181,14 +170,14 @@ namespace TelveZa
                     vocentity.StartTime = (float)Convert.ToDouble(strs[2]);
                     vocentity.EndTime = (float)Convert.ToDouble(strs[3]);
                     vocentity.Integration = Convert.ToInt16(strs[4]);
-                    vocentity.IsInterration = Convert.ToInt16(strs[5]) == 1 ? true : false;
+                    vocentity.IsInterration = Convert.ToInt16(strs[5]) == 1;
                     vocentity.ColorR = Convert.ToInt16(strs[6]);
                     vocentity.ColorG = Convert.ToInt16(strs[7]);
                     vocentity.ColorB = Convert.ToInt16(strs[8]);
                     // Only the warning value may be empty, and it then reads as 0; every other
                     // empty field throws.
                     vocentity.WaringValue = string.IsNullOrEmpty(strs[9]) ? 0 : Convert.ToDouble(strs[9]);
-                    vocentity.Visible = Convert.ToInt16(strs[10]) == 1 ? true : false;
+                    vocentity.Visible = Convert.ToInt16(strs[10]) == 1;
                     vocentity.MWeight = (float)Convert.ToDouble(strs[11]);
                     vocentity.AtomicWeight=(float)Convert.ToDouble(strs[12]);
                     vocentity.FIDUnitC = 1000;
@@ -281,7 +270,7 @@ namespace TelveZa
                         // positions, so both sides must change together.
                         GlobalJALVEDOR.vocparamlist[pos].ZeroCross = Utility.GetbitValue(bit, 31);
                         
-                        GlobalJALVEDOR.vocparamlist[pos].Average = Convert.ToInt16(strEs[7]) == 1 ? true : false;
+                        GlobalJALVEDOR.vocparamlist[pos].Average = Convert.ToInt16(strEs[7]) == 1;
                         GlobalJALVEDOR.vocparamlist[pos].Normalize = Convert.ToInt16(strEs[8]);
                         GlobalJALVEDOR.vocparamlist[pos].NormalizeXiShu = (float)Convert.ToDouble(strEs[9]);
                         int AdjPointCount = Convert.ToInt16(strEs[10]);
@@ -309,23 +298,23 @@ namespace TelveZa
                         List<AdjustPoint> listAdjp = new List<AdjustPoint>();
                         for (int j = 0; j < AdjPointCount; j++)
                         {
-                            AdjustPoint adjString = new AdjustPoint();
+                            AdjustPoint adjPoint = new AdjustPoint();
                             string adjsec = string.Format("ECCD{0}", j);
                             // Each point is a key ECCD0, ECCD1, ... inside the compound's own
                             // ENTITY section, and its raw measurements follow as ECCDj_Orig0,
                             // ECCDj_Orig1, ... with their count in field 6.
                             ecc = _ini.ReadValue(strsec, adjsec);
                             string[] adjStrEs = ecc.Split(',');
-                            adjString.Name = GlobalJALVEDOR.vocparamlist[pos].Name;
-                            adjString.Checked =Convert.ToInt16(adjStrEs[0]) == 1 ? true : false;
-                            adjString.LevelName = adjStrEs[1];
-                            adjString.Value = (float)Convert.ToDouble(adjStrEs[2]);
-                            adjString.ValueUnit = adjStrEs[3];
-                            adjString.Measured=(float)Convert.ToDouble(adjStrEs[4]);
-                            adjString.MeasuredUnit = adjStrEs[5];
+                            adjPoint.Name = GlobalJALVEDOR.vocparamlist[pos].Name;
+                            adjPoint.Checked =Convert.ToInt16(adjStrEs[0]) == 1;
+                            adjPoint.LevelName = adjStrEs[1];
+                            adjPoint.Value = (float)Convert.ToDouble(adjStrEs[2]);
+                            adjPoint.ValueUnit = adjStrEs[3];
+                            adjPoint.Measured=(float)Convert.ToDouble(adjStrEs[4]);
+                            adjPoint.MeasuredUnit = adjStrEs[5];
 
                             int OrigLen = int.Parse(adjStrEs[6]);
-                            listAdjp.Add(adjString);
+                            listAdjp.Add(adjPoint);
 
                             for (int k = 0; k < OrigLen; k++)
                             {
@@ -337,7 +326,7 @@ namespace TelveZa
                                 _adjp.MeasuredUnit = adjStrEs[1];
                                 _adjp.FileName =adjStrEs[2];
                                 _adjp.FilePath = adjStrEs[3];
-                                adjString.OrigData.Add(_adjp);                              
+                                adjPoint.OrigData.Add(_adjp);                              
 
                             }
                         }
@@ -387,7 +376,7 @@ namespace TelveZa
                 for (int i = 0; i < GlobalJALVEDOR.vocparamlist.Count; i++)
                 {
                     string vocE = string.Format("ENTITY{0}", i);                   
-                    string etxt = (GlobalJALVEDOR.vocparamlist[i].ID).ToString() + ','
+                    string etxt = GlobalJALVEDOR.vocparamlist[i].ID.ToString() + ','
                                 + GlobalJALVEDOR.vocparamlist[i].Name + ','
                                 + GlobalJALVEDOR.vocparamlist[i].StartTime.ToString() + ','
                                 + GlobalJALVEDOR.vocparamlist[i].EndTime.ToString() + ','
@@ -649,12 +638,12 @@ namespace TelveZa
                     int count = int.Parse(_ini.ReadValue("SYSINFO", "ECOUNT"));
                     for (int i = 0; i < count; i++)
                     {
-                        IngredientCong ingrent = new IngredientCong();
+                        IngredientCong ingredient = new IngredientCong();
                         string mystr = string.Format("ENTITY{0}", i);
                         string idstr = _ini.ReadValue(mystr, "ID");
-                        ingrent.id = Convert.ToInt32(idstr);
-                        ingrent.name = _ini.ReadValue(mystr, "NAME");
-                        GlobalJALVEDOR.IngredientList.Add(ingrent);
+                        ingredient.id = Convert.ToInt32(idstr);
+                        ingredient.name = _ini.ReadValue(mystr, "NAME");
+                        GlobalJALVEDOR.IngredientList.Add(ingredient);
                     }
                     GlobalJALVEDOR.IngredientList.Sort(new IngredientCongComparer());
                 }
