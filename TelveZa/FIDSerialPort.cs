@@ -106,8 +106,7 @@ namespace TelveZa
             {
                 return null;
             }
-            byte[] cmdc = null;
-            cmdc = cmd;
+            byte[] cmdc = cmd;
             // Scans only the payload. The two header bytes and the two tail bytes at each end are
             // skipped, so the 7D framing bytes are not escaped. After each insertion, cmd points
             // to the longer array. The loop limit was fixed when the loop started, however, so the
@@ -149,7 +148,7 @@ namespace TelveZa
             // AddrStart is written as a big-endian 16-bit value and MaxPointNum as a big-endian
             // 32-bit value. The CRC covers bytes 2 through 15 and is placed at 16-17. The frame is
             // escaped after the CRC is computed.
-            byte[] value = System.BitConverter.GetBytes((short)AddrStart);
+            byte[] value = BitConverter.GetBytes((short)AddrStart);
             Array.Reverse(value);
             Buffer.BlockCopy(value, 0, cmd, 10, 2);
             value = BitConverter.GetBytes(MaxPointNum);
@@ -527,7 +526,7 @@ namespace TelveZa
             // Writing is pushed to the thread pool so the port thread does not wait on file I/O.
             // The 5 ms pause spreads out the writers, but appends can still overlap.
             ThreadPool.QueueUserWorkItem(WriteErrorToFile, tmpMsg);
-            System.Threading.Thread.Sleep(5);
+            Thread.Sleep(5);
         }
 
         /// <summary>
@@ -866,7 +865,7 @@ namespace TelveZa
             {
                 if (buff[j - 1] == 0x7d && buff[j] == 0x82)
                 {
-                    System.Buffer.BlockCopy(buff, j + 1, buff, j, i - j - 1);
+                    Buffer.BlockCopy(buff, j + 1, buff, j, i - j - 1);
                     i--;
                 }
             }
@@ -881,17 +880,17 @@ namespace TelveZa
                 byte[] tmp = new byte[2];
                 tmp[0] = buff[11];
                 tmp[1] = buff[10];
-                int addrstart = System.BitConverter.ToInt16(tmp, 0);
+                int addrstart = BitConverter.ToInt16(tmp, 0);
                 tmp[0] = buff[17];
                 tmp[1] = buff[16];
-                int addrend = System.BitConverter.ToInt16(tmp, 0);
+                int addrend = BitConverter.ToInt16(tmp, 0);
                 tmp = new byte[4];
                 tmp[0] = buff[15];
                 tmp[1] = buff[14];
                 tmp[2] = buff[13];
                 tmp[3] = buff[12];
 
-                PointNum = System.BitConverter.ToInt32(tmp, 0);
+                PointNum = BitConverter.ToInt32(tmp, 0);
 
                 // The addresses wrap in a ring of 3600 slots. For example, start 3590 and end 9
                 // gives 9 - 3590 + 1 = -3580, plus 3600 = 20 points.
@@ -915,16 +914,12 @@ namespace TelveZa
                     tmp[1] = buff[k];
                     tmp[2] = buff[k + 3];
                     tmp[3] = buff[k + 2];
-                    double[] point = null;
+                    double[] point = new double[2];
+                    point[0] = X;
+                    point[1] = BitConverter.ToSingle(tmp, 0);
+                    lock (lockqueue)
                     {
-                        point = new double[2];
-                        point[0] = X;
-                        point[1] = System.BitConverter.ToSingle(tmp, 0);
-                        lock (lockqueue)
-                        {
-
-                            queuepoint.Enqueue(point);
-                        }
+                        queuepoint.Enqueue(point);
                     }
                     k += 4;
                     // Each point moves the time axis by 0.000833333, about 1/1200. So 1200 points
