@@ -52,13 +52,13 @@ namespace TelveZa
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Controls.Add(this.label1);
             this.Name = "CtrlCurChart";
-            this.Load += new System.EventHandler(this.RentaVo_Load);
-            this.SizeChanged += new System.EventHandler(this.RentaVo_SizeChanged);
-            this.Paint += new System.Windows.Forms.PaintEventHandler(this.RentaVo_Paint);
+            this.Load += new System.EventHandler(this.CtrlCurChart_Load);
+            this.SizeChanged += new System.EventHandler(this.CtrlCurChart_SizeChanged);
+            this.Paint += new System.Windows.Forms.PaintEventHandler(this.CtrlCurChart_Paint);
             this.DoubleClick += new System.EventHandler(this.CtrlCurChart_DoubleClick);
-            this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.RentaVo_MouseDown);
-            this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.RentaVo_MouseMove);
-            this.MouseUp += new System.Windows.Forms.MouseEventHandler(this.RentaVo_MouseUp);
+            this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.CtrlCurChart_MouseDown);
+            this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.CtrlCurChart_MouseMove);
+            this.MouseUp += new System.Windows.Forms.MouseEventHandler(this.CtrlCurChart_MouseUp);
             this.ResumeLayout(false);
             this.PerformLayout();
 

@@ -105,7 +105,7 @@ namespace TelveZa
         /// <summary>
         /// 起始点Y坐标
         /// </summary>
-        public double XStatrY()
+        public double XStartY()
         {
             if (XYPoints == null)
                 return 0;
@@ -251,7 +251,7 @@ namespace TelveZa
         /// <summary>
         /// 绘图函数
         /// </summary>
-        private void RentaVo_Paint(object sender, PaintEventArgs e)
+        private void CtrlCurChart_Paint(object sender, PaintEventArgs e)
         {
             try
             {
@@ -363,7 +363,7 @@ namespace TelveZa
                 timer.Start();
             }
         }
-        private void RentaVo_Load(object sender, EventArgs e)
+        private void CtrlCurChart_Load(object sender, EventArgs e)
         {
             this.BackColor = Color.White;
             label1.Text = "x=0,y=0";
@@ -391,13 +391,13 @@ namespace TelveZa
             timer.Interval = 500;
             timer.Tick += new EventHandler(Timer_Tick);
 
-            this.Disposed += new EventHandler(RentaVo_Disposed);
+            this.Disposed += new EventHandler(CtrlCurChart_Disposed);
         }
 
         /// <summary>
         /// 释放画笔
         /// </summary>
-        private void RentaVo_Disposed(object sender, EventArgs e)
+        private void CtrlCurChart_Disposed(object sender, EventArgs e)
         {
             if (PenLine != null)
                 PenLine.Dispose();
@@ -1191,11 +1191,11 @@ namespace TelveZa
         }
         #endregion
         #region 鼠标事件
-        private void RentaVo_SizeChanged(object sender, EventArgs e)
+        private void CtrlCurChart_SizeChanged(object sender, EventArgs e)
         {
             this.Invalidate();
         }
-        private void RentaVo_MouseDown(object sender, MouseEventArgs e)
+        private void CtrlCurChart_MouseDown(object sender, MouseEventArgs e)
         {
             // A press counts within 8 px outside the plot frame, so drags can start on the axis
             // ticks.
@@ -1220,7 +1220,7 @@ namespace TelveZa
                 }
             }
         }
-        private void RentaVo_MouseMove(object sender, MouseEventArgs e)
+        private void CtrlCurChart_MouseMove(object sender, MouseEventArgs e)
         {
             try
             {
@@ -1264,7 +1264,7 @@ namespace TelveZa
                 MouseEnd.Y = e.Y;
             }
         }
-        private void RentaVo_MouseUp(object sender, MouseEventArgs e)
+        private void CtrlCurChart_MouseUp(object sender, MouseEventArgs e)
         {
             // If any coordinate is still at the "unset" value of 0, no drag took place, for
             // example on a plain click. The release only ends the drag state.

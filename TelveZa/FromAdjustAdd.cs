@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TelveZa;
 using System.IO;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
@@ -183,8 +182,7 @@ namespace TelveZa
                 MessageBox.Show("无任何有效数据");
                 return;
             }
-            List<VOCEntity> load_voc = new List<VOCEntity>();
-            load_voc = rawdata.vocentity;
+            List<VOCEntity> load_voc = rawdata.vocentity;
 
             for (int i = 0; i < GlobalJALVEDOR.vocparamlist.Count; i++)
             {
@@ -282,7 +280,7 @@ namespace TelveZa
                     msmode = vocentity.MsMode;
 
                     DataGridViewRow row = new DataGridViewRow();
-                    DataGridViewTextBoxCell cell = new DataGridViewTextBoxCell(); ;
+                    DataGridViewTextBoxCell cell = new DataGridViewTextBoxCell();
                     cell.MaxInputLength = 20;
                     cell.Value = point.Name;
                     row.Cells.Add(cell);
@@ -290,7 +288,7 @@ namespace TelveZa
                     cell.Style.BackColor = SystemColors.Control;
 
 
-                    cell = new DataGridViewTextBoxCell(); ;
+                    cell = new DataGridViewTextBoxCell();
 
                     cell.MaxInputLength = 20;
                     row.Cells.Add(cell);
@@ -300,7 +298,7 @@ namespace TelveZa
 
 
 
-                    cell = new DataGridViewTextBoxCell(); ;
+                    cell = new DataGridViewTextBoxCell();
                     cell.MaxInputLength = 20;
                     row.Cells.Add(cell);
                     cell.Value = string.Format("{0:0.00}", point.peakHeight);
@@ -308,7 +306,7 @@ namespace TelveZa
                     cell.Style.BackColor = SystemColors.Control;
 
 
-                    cell = new DataGridViewTextBoxCell(); ;
+                    cell = new DataGridViewTextBoxCell();
                     row.Cells.Add(cell);
                     cell.MaxInputLength = 20;
                     cell.Value = string.Format("{0:0.00}", point.Rtiem);
@@ -316,7 +314,7 @@ namespace TelveZa
                     cell.Style.BackColor = SystemColors.Control;
 
 
-                    cell = new DataGridViewTextBoxCell(); ;
+                    cell = new DataGridViewTextBoxCell();
                     cell.MaxInputLength = 20;
                     if (point.Name.Equals("NMHC"))
                     {
@@ -340,7 +338,7 @@ namespace TelveZa
 
                     row.Cells.Add(cell);
 
-                    cell = new DataGridViewTextBoxCell(); ;
+                    cell = new DataGridViewTextBoxCell();
 
                    
                     cell.MaxInputLength = 20;
@@ -370,7 +368,7 @@ namespace TelveZa
 
                    
 
-                    cell = new DataGridViewTextBoxCell(); ;
+                    cell = new DataGridViewTextBoxCell();
                     cell.MaxInputLength = 20;
                     if (vocentity.CountType == 0)
                     {
@@ -398,7 +396,7 @@ namespace TelveZa
                     }
                   
 
-                    cell = new DataGridViewTextBoxCell(); ;
+                    cell = new DataGridViewTextBoxCell();
                     cell.MaxInputLength = 20;
                     // A null unit is shown as "mV". That shown text is then read back as the unit
                     // when a new level is saved.
@@ -411,7 +409,7 @@ namespace TelveZa
                     }
                    
 
-                    cell = new DataGridViewTextBoxCell(); ;
+                    cell = new DataGridViewTextBoxCell();
                     cell.MaxInputLength = 20;
                     // A stored factor of 0 is shown as 1000. GetListData parses this cell as a
                     // short, so values above 32767 make saving fail with an input error.
@@ -424,7 +422,7 @@ namespace TelveZa
                     }
                     
 
-                    cell = new DataGridViewTextBoxCell(); ;
+                    cell = new DataGridViewTextBoxCell();
                     cell.MaxInputLength = 20;
                     cell.Value = GlobalJALVEDOR.vocparamlist[i].FIDPeakUnit == null ? "uV" : GlobalJALVEDOR.vocparamlist[i].FIDPeakUnit;
                     row.Cells.Add(cell);
@@ -495,7 +493,7 @@ namespace TelveZa
                        // name, e.g. "浓度3" -> "3" -> "浓度4". All digits are joined, so "浓度1-2" gives
                        // 12 + 1 = 13. If the name holds no digits, Convert throws and the
                        // compounds after this one get no new level.
-                       string strtemp=System.Text.RegularExpressions.Regex.Replace(vocentity.AdjustPoint[vocentity.AdjustPoint.Count - 1].LevelName, @"[^0-9]+", "");
+                       string strtemp=Regex.Replace(vocentity.AdjustPoint[vocentity.AdjustPoint.Count - 1].LevelName, @"[^0-9]+", "");
                         point.LevelName = string.Format("浓度{0}", Convert.ToInt32(strtemp)+1);
                     }
                     else
@@ -724,7 +722,7 @@ namespace TelveZa
                     && dataGridView1.Rows[row].Cells[dataGridView1.Columns["Column1"].Index].Value.ToString() != "THC")
                 {
                     double value;
-                    if (double.TryParse(dataGridView1.Rows[row].Cells[column].Value.ToString().ToString(), out value))
+                    if (double.TryParse(dataGridView1.Rows[row].Cells[column].Value.ToString(), out value))
                     {
                         string strValue = dataGridView1.Rows[row].Cells[column].Value.ToString();
                         if (strValue.IndexOf(".") > -1)
