@@ -40,7 +40,7 @@ namespace TelveZa
         /// downward.
         /// </summary>
         private float XK = 0.0f; private float YK = 0.0f;
-        private Boolean drawkine = false;
+        private Boolean dragging = false;
         public ChartTotal()
         {
             // Double buffering and repaint on resize stop the chart flickering while a zoom
@@ -380,7 +380,7 @@ namespace TelveZa
                 return;
             }
 
-           if (this.drawkine)
+           if (this.dragging)
            {
                 RectangleF clip = new RectangleF();
                 clip.X = 0;
@@ -429,7 +429,7 @@ namespace TelveZa
                 {
                     this.MouseStart.X = e.X;
                     this.MouseStart.Y = e.Y;
-                    this.drawkine = true;
+                    this.dragging = true;
                 }
             }
         }
@@ -450,7 +450,7 @@ namespace TelveZa
             }
             catch
             { }
-            if (this.drawkine)
+            if (this.dragging)
             {
                 this.MouseEnd.X = e.X;
                 this.MouseEnd.Y = e.Y;
@@ -479,9 +479,9 @@ namespace TelveZa
 
         private void ChartTotal_MouseUp(object sender, MouseEventArgs e)
         {
-            if (this.drawkine)
+            if (this.dragging)
             {
-                this.drawkine = false;
+                this.dragging = false;
                 // Smaller screen Y is the larger value, so y1 becomes the top edge and maps to
                 // yMax.
                 float y1 = MouseEnd.Y;

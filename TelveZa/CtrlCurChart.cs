@@ -1109,7 +1109,7 @@ namespace TelveZa
                 return;
             try
             {
-                if (drawkine && zoom)
+                if (dragging && zoom)
                 {
                     // A coordinate of 0 means "unset" in the mouse handlers. A drag starting
                     // exactly at pixel 0 is never shown.
@@ -1153,7 +1153,7 @@ namespace TelveZa
                         penDot.Dispose();
                     }
                 }
-                if (translation && drawkine)
+                if (translation && dragging)
                 {
                     // Once the user pans, auto-scaling is turned off so the next RefreshAxis does
                     // not snap the view back.
@@ -1207,7 +1207,7 @@ namespace TelveZa
                 {
                     MouseStart.X = e.X;
                     MouseStart.Y = e.Y;
-                    drawkine = true;
+                    dragging = true;
                     this.Cursor = System.Windows.Forms.Cursors.Default;
                 }
                 // When both zoom and translation are enabled, the hand cursor set here wins.
@@ -1215,7 +1215,7 @@ namespace TelveZa
                 {
                     MouseStart.X = e.X;
                     MouseStart.Y = e.Y;
-                    drawkine = true;
+                    dragging = true;
                     this.Cursor = System.Windows.Forms.Cursors.Hand;
                 }
             }
@@ -1237,7 +1237,7 @@ namespace TelveZa
             }
             // The zoom rectangle end is clamped to the plot frame, so the selected data range
             // never goes past the axes.
-            if (drawkine && zoom)
+            if (dragging && zoom)
             {
                 MouseEnd.X = e.X;
                 MouseEnd.Y = e.Y;
@@ -1270,12 +1270,12 @@ namespace TelveZa
             // example on a plain click. The release only ends the drag state.
             if (MouseStart.X == 0 || MouseStart.Y == 0 || MouseEnd.X == 0 || MouseEnd.Y == 0)
             {
-                drawkine = false;
+                dragging = false;
                 return;
             }
-            if (drawkine && zoom)
+            if (dragging && zoom)
             {
-                drawkine = false;
+                dragging = false;
                 float x1;
                 float y1;
                 float x2;
@@ -1359,7 +1359,7 @@ namespace TelveZa
                 myq.Enqueue(xy);
                 this.Invalidate();
             }
-            drawkine = false;
+            dragging = false;
             MouseEnd.X = 0;
             MouseEnd.Y = 0;
             MouseStart.X = 0;
@@ -1424,13 +1424,13 @@ namespace TelveZa
         }
 
         #endregion
-        private bool drawkine = false;
+        private bool dragging = false;
         private PointF MouseStart;
         private PointF MouseEnd;
 
         private void CtrlCurChart_DoubleClick(object sender, EventArgs e)
         {
-            drawkine = false;
+            dragging = false;
             if (myq.Count > 0)
             {
                 XYPoint xy = myq.Dequeue();

@@ -542,7 +542,7 @@ namespace TelveZa
             {
                 return;
             }
-            if (this.drawkine)
+            if (this.dragging)
             {
                 RectangleF rect = new RectangleF();
                 rect.X = 0;
@@ -569,7 +569,7 @@ namespace TelveZa
                 {
                     MouseStart.X = e.X;
                     MouseStart.Y = e.Y;
-                    this.drawkine = true;
+                    this.dragging = true;
                 }
             }
         }
@@ -591,7 +591,7 @@ namespace TelveZa
             catch { }
             // While dragging, the end point is clamped to the plot edges. Otherwise the zoom
             // rectangle could extend past the axes.
-            if (this.drawkine)
+            if (this.dragging)
             {
                 MouseEnd.X = e.X;
                 MouseEnd.Y = e.Y;
@@ -616,9 +616,9 @@ namespace TelveZa
         }
         private void CtrlHistChart_MouseUp(object sender, MouseEventArgs e)
         {
-            if (this.drawkine)
+            if (this.dragging)
             {
-                drawkine = false;
+                dragging = false;
                 // Pixel Y grows downward, so the smaller pixel Y is the larger value. The swap
                 // keeps ymax as the upper edge of the dragged rectangle.
                 float ymax = MouseEnd.Y;
@@ -691,6 +691,6 @@ namespace TelveZa
         {
             return (gy - this.GAxisBottom) / this.YK + YMin;
         }
-        bool drawkine = false;
+        bool dragging = false;
     }
 }

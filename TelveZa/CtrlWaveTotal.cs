@@ -310,7 +310,7 @@ namespace TelveZa
             {
                 SQLiteOperate.VOCSqlite SQLdata = new SQLiteOperate.VOCSqlite(GlobalJALVEDOR.DataBasePath);
                 SQLdata.open();     //打开数据库文件  
-                string allFile = saveFileDialog1.FileName.ToString();
+                string allFile = saveFileDialog1.FileName;
                 // The chosen path is split so each substance gets its own file with the name
                 // prefixed, e.g. C:\out\a.csv becomes C:\out\NAME-a.csv.
                 string fileName = Path.GetFileName(allFile);
@@ -332,8 +332,7 @@ namespace TelveZa
                         // The first CSV line records the queried start and end; the column header
                         // comes on the second line.
                         wt.WriteLine(TimeStart.ToString("yyyy-MM-dd HH:mm") + "," + TimeEnd.ToString("yyyy-MM-dd HH:mm"));
-                        string cX = p.Name;
-                        wt.WriteLine("time," + cX + "(PPM)");
+                        wt.WriteLine("time," + p.Name + "(PPM)");
                    
                         for (int i = 0; i < SQLdata.ReturnData.Count; i++)
                         {
