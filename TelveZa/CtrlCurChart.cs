@@ -563,7 +563,7 @@ namespace TelveZa
                     XMinorCount = 1;
                 if (YMinorCount < 0)
                     YMinorCount = 1;
-                Pen penDot = new Pen(Color.Black, (float)0.5);
+                Pen penDot = new Pen(Color.Black, 0.5f);
                 penDot.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
 
                 Font font = new Font("宋体", 10);
@@ -588,7 +588,7 @@ namespace TelveZa
                     double height = YMin;
                     // The Y axis is split into major × minor steps. The 0.5 px trim keeps float
                     // accumulation from skipping the top tick.
-                    float hspan = (GAxisBottom - GAxisTop - (float)0.5) / (YMajorCount * YMinorCount) ;
+                    float hspan = (GAxisBottom - GAxisTop - 0.5f) / (YMajorCount * YMinorCount) ;
                     float hnow = GAxisBottom;
                     int count = 0;
                     while (hnow >= GAxisTop)
@@ -643,7 +643,7 @@ namespace TelveZa
                         XMinorCount = 4;
                     else
                         XMinorCount = 5;
-                    float wspan = (GAxisRight - GAxisLeft - (float)0.5) / (XMajorCount * XMinorCount);
+                    float wspan = (GAxisRight - GAxisLeft - 0.5f) / (XMajorCount * XMinorCount);
 
                     float wnow = GAxisLeft;
                     count = 0;
@@ -1065,22 +1065,22 @@ namespace TelveZa
                     {
                         gy = GAxisBottom - 3 * span;
                     }
-                    float x = GetGX(vd.StartTime);
+                    float start = GetGX(vd.StartTime);
                     // Both ends of the bracket are X positions. The label is only drawn when the
                     // whole StartTime..EndTime window lies inside the plot.
-                    float y = GetGX(vd.EndTime);
-                    if (x >= GAxisLeft && y <= GAxisRight)
+                    float end = GetGX(vd.EndTime);
+                    if (start >= GAxisLeft && end <= GAxisRight)
                     {
-                        g.DrawLine(pen, x, gy, y, gy);
-                        g.DrawLine(pen, x, gy, x, gy + 3);
-                        g.DrawLine(pen, y, gy, y, gy + 3);
+                        g.DrawLine(pen, start, gy, end, gy);
+                        g.DrawLine(pen, start, gy, start, gy + 3);
+                        g.DrawLine(pen, end, gy, end, gy + 3);
                         Font font = new Font("宋体", 9);
                         string st = string.Format("area:{0:0.00} {1}", vd.PeakArea, vd.PeakAreaUnit);
                         SizeF ss = g.MeasureString(st, font);
                         StringFormat format = new StringFormat();
                         format.LineAlignment = StringAlignment.Center;
                         format.Alignment = StringAlignment.Center;
-                        float xadj = x + (y - x) / 2;
+                        float xadj = start + (end - start) / 2;
                         // The three text lines are stacked upwards from the bracket, one text
                         // height apart: area on top, then time, then name and value.
                         g.DrawString(st, font, new SolidBrush(cl),
@@ -1122,7 +1122,7 @@ namespace TelveZa
                             Width = this.Size.Width,
                             Height = this.Size.Height
                         });
-                        Pen penDot = new Pen(Color.Black, (float)0.5);
+                        Pen penDot = new Pen(Color.Black, 0.5f);
                         penDot.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         if (MouseStart.X <= MouseEnd.X)
                         {
@@ -1322,15 +1322,15 @@ namespace TelveZa
                 // value. After the swaps, y1/x1 give the data minimum and y2/x2 the maximum.
                 if (y2 > y1)
                 {
-                    float left = y2;
+                    float swap = y2;
                     y2 = y1;
-                    y1 = left;
+                    y1 = swap;
                 }
                 if (x2 < x1)
                 {
-                    float left = x2;
+                    float swap = x2;
                     x2 = x1;
-                    x1 = left;
+                    x1 = swap;
                 }
                 double sy = GetRealY(y1);
                 double ey = GetRealY(y2);
