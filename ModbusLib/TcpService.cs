@@ -73,9 +73,8 @@ namespace ModbusLib
                     }
                     else
                     {
-                        TCPClientHandle newClient;
                         TcpClient c = server.AcceptTcpClient();// 请求到达，接受
-                        newClient = new TCPClientHandle(c);
+                        TCPClientHandle newClient = new TCPClientHandle(c);
                         Thread t = new Thread(newClient.senddata);
                         t.IsBackground = true;
                         t.Start();
@@ -102,11 +101,10 @@ namespace ModbusLib
                     {
                         continue;
                     }
-                    TCPClientHandle newClient;
                     TcpClient c = server.AcceptTcpClient();
                     try
                     {
-                        newClient = new TCPClientHandle(c);
+                        TCPClientHandle newClient = new TCPClientHandle(c);
                         if (newClient != null)
                         {
                             Thread t = new Thread(newClient.senddata);

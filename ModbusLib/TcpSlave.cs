@@ -55,11 +55,10 @@ namespace ModbusLib
                 // AcceptTcpClient blocks; Stop makes it throw, which ends the loop.
                 while (isrun)
                 {
-                    TCPClientModbus newClient;
                     // 请求到达，接受
                     TcpClient c = server.AcceptTcpClient();
                     Console.WriteLine(String.Format("客户端：{0}", c.Client.RemoteEndPoint.ToString()));
-                    newClient = new TCPClientModbus(c);
+                    TCPClientModbus newClient = new TCPClientModbus(c);
                     Thread t = new Thread(newClient.readdata);
                     t.Start();
                 }
